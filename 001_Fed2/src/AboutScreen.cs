@@ -4,6 +4,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MidaRo.BribeVan;
+using MidaRo.ScLib;
 
 namespace Fed2
 {

@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Scurvy.Utils;
 using NLog;
 
 namespace Fed2

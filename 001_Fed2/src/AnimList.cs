@@ -5,11 +5,8 @@ using System.Text;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using System.Drawing.Text;
-using System.Windows.Forms;
 using System.Timers;
 using NLog;
-using Scurvy.Utils;
 
 namespace Fed2
 {

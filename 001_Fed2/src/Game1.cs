@@ -121,11 +121,9 @@ namespace Fed2
             base.Initialize();
             logger.Info("Initialize:2: GameWindow= " + Window.ClientBounds);
 
-            // This runs after base.Initialize so the window handle exists. It moves the game
-            // window to screen position (4,3) through Windows Forms, and the second log line shows
-            // the resulting bounds.
-            System.Windows.Forms.Control control = System.Windows.Forms.Control.FromHandle(Window.Handle);
-            control.Location = new System.Drawing.Point(4, 3);
+            // This runs after base.Initialize so the window exists. It moves the game window to
+            // screen position (4,3), and the second log line shows the resulting bounds.
+            Window.Position = new Point(4, 3);
 
             logger.Info("Initialize:3: (After) GameWindow= " + Window.ClientBounds);
         }
@@ -135,7 +133,7 @@ namespace Fed2
             Utility.mHelpList = new HelpList();
             logger.Info("ReadListsFromXml: mFontList cnt=" + Utility.mFontList.GetCount());
             bool ok;
-            ok = Utility.mHelpList.ReadFile("XML\\help.xml", Utility.mFontList, Utility.mTextureList);
+            ok = Utility.mHelpList.ReadFile("XML/help.xml", Utility.mFontList, Utility.mTextureList);
             if (!ok)
             {
                 logger.Error("ReadListsFromXml: Read help.xml failed, returning false");
@@ -420,7 +418,7 @@ namespace Fed2
             AddTexture(Utility.mTextureList, "error", ref defaultTexture2D);
 
 
-            foreach (string fileName in Directory.GetFiles(".\\Content\\Textures", "*.xnb"))
+            foreach (string fileName in Directory.GetFiles("./Content/Textures", "*.xnb"))
             {
                 string baseName = Utility.StripFrontBack(fileName);
 

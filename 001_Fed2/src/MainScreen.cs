@@ -8,8 +8,8 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using System.Windows.Forms;
 using MidaRo.BribeVan;
+using MidaRo.ScLib;
 using System.Diagnostics;
 using System.Xml.Linq;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using MidaRo.BribeVan;
+using MidaRo.ScLib;
 using Microsoft.Xna.Framework.Graphics;
 using NLog;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MidaRo.BribeVan;
+using MidaRo.ScLib;
 
 namespace Fed2
 {//=====================================================================================
@@ -161,7 +162,7 @@ namespace Fed2
             int i;
             // The path is relative, so it resolves against the process working directory, not the
             // executable's folder.
-            string[] tFiles = System.IO.Directory.GetFiles(".\\Scenarios", "*.sce");
+            string[] tFiles = System.IO.Directory.GetFiles("./Scenarios", "*.sce");
 
             // loop thru file names...
             for (i = 0; i < tFiles.Length; i++)

@@ -11,6 +11,7 @@ namespace Fed2
     using Microsoft.Xna.Framework.Graphics;
     using NLog;
     using MidaRo.BribeVan;
+    using MidaRo.ScLib;
 
     [Serializable()]
     public class PlanetItem : SurfaceItem

@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
-using IdLibrary;
+using static Fed2.IdLibrary;
 
 namespace Fed2
 {
@@ -81,7 +81,7 @@ namespace Fed2
         {
             // Returns an empty string when the requested level is below the logger's threshold, so
             // Logit passes "" in that case.
-            if (!logger.WithinLoggerLevel(aLevel))
+            if (!IdLibrary.WithinLoggerLevel(logger, aLevel))
                 return "";
 
             StringBuilder sb = new StringBuilder();

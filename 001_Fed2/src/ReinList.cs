@@ -7,8 +7,6 @@ using System.Xml.Serialization;
 
 using NLog;
 
-using FedLib;
-using ScLib;
 
 namespace Fed2
 {

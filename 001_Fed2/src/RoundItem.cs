@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using NLog;
-using static IdLibrary;
+using static Fed2.IdLibrary;
 using MidaRo;
 using MidaRo.ScLib;
 

@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Media;
 
 using MidaRo.BribeVan;
 using MidaRo.ScLib;
-using IdLibrary;
+using static Fed2.IdLibrary;
 using NLog;
 
 namespace Fed2
@@ -193,11 +193,11 @@ namespace Fed2
         // "foo\bar\file.txt" -> "file"
         public static String StripFrontBack(String aInput)
         {
-            char[] path_sep = { '\\' };
+            char[] path_sep = { '\\', '/' };
 
             char[] dot_sep = { '.' };
 
-            // Only backslash is treated as a separator, and everything after the first dot is
+            // Backslash and slash are separators, and everything after the first dot is
             // dropped, so "a\b.tar.gz" gives "b".
             String[] s1 = aInput.Split(path_sep);
             String s2 = s1[s1.Length - 1];
@@ -252,7 +252,7 @@ namespace Fed2
 
             mReinforcements = new ReinList(aScenario.ReinforcementsValue);
 
-            String x = aScenario.ScenParmValue;
+            ParmItem x = aScenario.ScenParmValue;
 
             logger.Info("\r\n");
 

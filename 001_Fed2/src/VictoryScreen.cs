@@ -4,11 +4,10 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MidaRo.BribeVan;
-using TorvoNia.ScLib;
+using MidaRo.ScLib;
 using NLog;
 using System.Xml.Serialization;
 

@@ -13,7 +13,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using NLog;
 
-using MidaRo.QuadaTor.ScottsMath.Drawables;
 
 #endregion include files
 namespace MidaRo.BribeVan

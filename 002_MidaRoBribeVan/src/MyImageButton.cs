@@ -95,9 +95,9 @@ namespace MidaRo.BribeVan
             Reset();
             mLoc = aLoc;
             mSheetName = aSheetName;
-            // The sheet name is looked up under "XML\", relative to the working directory. For
-            // example, "Btn.xml" becomes "XML\Btn.xml". Only the bare name is kept in SheetName.
-            mImSprite = new GmMultiSprite(mLoc, false, aImage, "XML\\" + aSheetName);
+            // The sheet name is looked up under "XML/", relative to the working directory. For
+            // example, "Btn.xml" becomes "XML/Btn.xml". Only the bare name is kept in SheetName.
+            mImSprite = new GmMultiSprite(mLoc, false, aImage, "XML/" + aSheetName);
             // The hit area comes from the sprite, so the sprite must exist before the base is set.
             Set(aName, mImSprite.ScreenArea);
         }

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using System.Xml;
 using System.Xml.Serialization;
 using NLog;
-using MidaRo.QuadaTor.ScottsMath.Drawables;
 
 #endregion include files
 namespace MidaRo.BribeVan
