@@ -1313,9 +1313,9 @@ namespace Fed2
         {
             // Each frame starts from a black screen.
             GraphicsDevice.Clear(Color.Black);
-            // BackToFront sorts sprites by layer depth, so draw order inside the batch does not
-            // decide overlap.
-            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
+            // Every sprite has the same layer depth, so sprites are drawn in the order given
+            // (Deferred): later draws appear on top.
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             switch (Utility.mCurrentScreen)
             {
