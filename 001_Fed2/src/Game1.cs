@@ -1273,7 +1273,7 @@ namespace Fed2
                     {
                         LeaveCurrentScreen();
                         Utility.mCurrentScreen = Utility.GameScreen.MESSAGE;
-                        Utility.mMessageScreen.EnterScreen(currentPlayer.MessageL, WorkingValues.TurnPhase.ORDERS);
+                        Utility.mMessageScreen.EnterScreen(currentPlayer.MessageL, Utility.mWorkingValues.TurnPhaseValue);
                     }
                     Utility.mCurrentArea = null;
                     Utility.mCurrentX = -1;

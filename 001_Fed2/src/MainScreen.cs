@@ -1494,7 +1494,7 @@ namespace Fed2
       // to the next battle. In other phases the click is ignored.
       if (Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS)          //done commanding fleet
       {
-        Utility.mWorkingValues.TurnPhaseValue = WorkingValues.TurnPhase.BATTLE_PHASE_S;
+        EndTurn();
 
       }//end if done issuing orders
       else if (Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.START_BATTLE)

@@ -1,14 +1,18 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Fed2;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MidaRo.BribeVan;
 using Xunit;
 
-// One Game1 for the whole run, started the way Program starts it but stepped frame by frame;
-// the tests run under xvfb-run with ALSOFT_DRIVERS=null. The mouse is fed through Utility's
-// mouse states and Game1's own move and click handlers.
+// One Game1 for the whole run, built and loaded the way Program starts it (RunOneFrame runs
+// Initialize and LoadContent); the tests run under xvfb-run with ALSOFT_DRIVERS=null. The mouse
+// is fed through Utility's mouse states into Game1's own area, move and click handlers.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Fed2.Tests
@@ -26,6 +30,15 @@ namespace Fed2.Tests
 
         public void Dispose() { Game.Dispose(); }
 
+        // Back on the intro screen with nothing under the mouse.
+        public void ToIntro()
+        {
+            Utility.mMenuBar.ClearAllExisting();
+            Utility.mCurrentScreen = Utility.GameScreen.INTRO;
+            Utility.mIntroScreen.EnterScreen();
+            MoveTo(-10, -10);
+        }
+
         // Moves the mouse to (x,y) as Game1.GetInput does after a new mouse state.
         public void MoveTo(int aX, int aY)
         {
@@ -39,7 +52,6 @@ namespace Fed2.Tests
                 Game.HandleMouseMove(area, x, y);
         }
 
-        // Moves to (x,y) and clicks there.
         public void Click(int aX, int aY)
         {
             MoveTo(aX, aY);
@@ -47,31 +59,101 @@ namespace Fed2.Tests
                 .Invoke(Game, null);
         }
 
-        // Opens the menu list with the given header and clicks its item.
-        public void MenuCommand(string aHeader, string aItem)
+        public void Click(Point aPoint) { Click(aPoint.X, aPoint.Y); }
+
+        public void Click(SurfaceItem aItem) { Click(aItem.ScreenAreaValue.Center); }
+
+        // Hovers the menu header, then clicks the item in its dropped list.
+        public void Menu(string aHeader, string aItem)
         {
-            Game.HandleMenuBarClick(Utility.mMenuBar); // closes any open list
-            ClickMenu(aHeader, aItem);
+            DropMenuList list = MenuList(aHeader);
+            MoveTo(list.Header.Rect.Center.X, list.Header.Rect.Center.Y);
+            Click(list.GetDropMenuDesc(aItem).Rect.Center);
         }
 
-        public void ClickMenu(string aHeader, string aItem)
+        public static DropMenuList MenuList(string aHeader)
         {
-            var pos = MenuItemCentre(aHeader, aItem);
-            MoveTo(pos.X, pos.Y);
-            Click(pos.X, pos.Y);
+            var lists = (List<DropMenuList>)Field(Utility.mMenuBar, "mTheList");
+            return lists.Find(l => l.Header.Desc == aHeader);
         }
 
-        public static Microsoft.Xna.Framework.Point MenuItemCentre(string aHeader, string aItem)
+        public static DropMenuItem MenuItem(string aHeader, string aItem)
         {
-            var lists = (System.Collections.Generic.List<DropMenuList>)typeof(DropMenuBar)
-                .GetField("mTheList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Utility.mMenuBar);
-            foreach (DropMenuList list in lists)
+            return MenuList(aHeader).GetDropMenuDesc(aItem);
+        }
+
+        public static object Field(object aObj, string aName)
+        {
+            for (Type t = aObj.GetType(); t != null; t = t.BaseType)
             {
-                if (list.Header.Desc != aHeader) continue;
-                if (aItem == null) return list.Header.Rect.Center;
-                return list.GetDropMenuDesc(aItem).Rect.Center;
+                FieldInfo f = t.GetField(aName, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (f != null) return f.GetValue(aObj);
             }
-            throw new ArgumentException(aHeader);
+            throw new ArgumentException(aName);
+        }
+
+        // The screen's surface with the given name.
+        public static SurfaceItem Surface(BaseScreen aScreen, string aName)
+        {
+            return ((List<SurfaceItem>)Field(aScreen, "mSurfaces")).Find(s => s.NameValue == aName);
+        }
+
+        // What Game1.Update does each frame once input is handled.
+        public void Step(int aCount = 1)
+        {
+            for (int i = 0; i < aCount; i++)
+                Game.PerformUpdates(new GameTime());
+        }
+
+        // Steps until aDone holds, waiting out the battle's impulse pacing; false if it never does.
+        public bool StepUntil(Func<bool> aDone, int aMaxSteps = 3000)
+        {
+            for (int i = 0; i < aMaxSteps && !aDone(); i++)
+            {
+                Step();
+                if (Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.START_IMPULSE)
+                    System.Threading.Thread.Sleep(20);
+            }
+            return aDone();
+        }
+
+        // File > New Scenario, check the scenario with that title, Start Game.
+        public void StartScenario(string aTitle)
+        {
+            Menu("File", "New Scenario");
+            var box = (SelectBox)Surface(Utility.mNewScenarioScreen, "choose");
+            int idx = box.TheList.FindIndex(i => i.Desc.StartsWith(aTitle));
+            Click(box.GetItem(idx).CheckBox);
+            Click(Surface(Utility.mNewScenarioScreen, "startbutton"));
+        }
+
+        // From a started scenario through turn start and its messages to the orders phase.
+        public void ToOrders()
+        {
+            Assert.True(StepUntil(() => Utility.mCurrentScreen == Utility.GameScreen.MESSAGE
+                || Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS_S));
+            if (Utility.mCurrentScreen == Utility.GameScreen.MESSAGE)
+                Click(Surface(Utility.mMessageScreen, "okbutton"));
+            Assert.True(StepUntil(() => Utility.mWorkingValues.TurnPhaseValue == WorkingValues.TurnPhase.ORDERS));
+        }
+
+        // Draws with aDraw into a black target of the client's size and returns its pixels.
+        public Color[] Render(Action<SpriteBatch> aDraw)
+        {
+            GraphicsDevice gd = Game.GraphicsDevice;
+            using (var target = new RenderTarget2D(gd, 1280, 800))
+            using (var batch = new SpriteBatch(gd))
+            {
+                gd.SetRenderTarget(target);
+                gd.Clear(Color.Black);
+                batch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+                aDraw(batch);
+                batch.End();
+                gd.SetRenderTarget(null);
+                Color[] pixels = new Color[1280 * 800];
+                target.GetData(pixels);
+                return pixels;
+            }
         }
     }
 
