@@ -67,6 +67,7 @@ namespace Fed2.Tests
             Assert.True(ok.ScreenAreaValue.Width > before.Width);
             Assert.Equal(100, ok.ScreenAreaValue.X);
 
+            ok.ClearExisting(0, 0);
             Color[] normal = mFx.Render(b => ok.Draw(null, b));
             ok.NewMouseLoc(0);
             Color[] hover = mFx.Render(b => ok.Draw(null, b));
