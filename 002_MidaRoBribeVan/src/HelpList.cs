@@ -61,19 +61,9 @@ namespace MidaRo.BribeVan
             try
             {
                 XDocument doc = XDocument.Load(aPath);
-                if (doc.Root == null || doc.Root.Name.LocalName != "HelpList")
-                {
-                    logger.Error(CLASS_NAME + ".ReadFile: '" + aPath + "' has no HelpList root");
-                    return false;
-                }
                 foreach (XElement pageEl in doc.Root.Elements("HelpPage"))
                 {
                     String key = (String)pageEl.Attribute("Key");
-                    if (key == null || key.Length < 1)
-                    {
-                        logger.Error(CLASS_NAME + ".ReadFile: page " + pages.Count + " has no Key");
-                        return false;
-                    }
                     List<PageItem> items = new List<PageItem>();
                     foreach (XElement itemEl in pageEl.Elements("PageItem"))
                     {
@@ -92,11 +82,6 @@ namespace MidaRo.BribeVan
                 return false;
             }
 
-            if (pages.Count < 1)
-            {
-                logger.Error(CLASS_NAME + ".ReadFile: '" + aPath + "' holds no HelpPage");
-                return false;
-            }
             mTheList = pages;
             mCurIdx = 0;
             logger.Info(CLASS_NAME + ".ReadFile: read " + pages.Count + " pages from '" + aPath + "'");
