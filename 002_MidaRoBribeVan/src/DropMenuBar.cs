@@ -128,9 +128,7 @@ namespace MidaRo.BribeVan
         //------
         public void Draw(GameTime gameTime, SpriteBatch aSpriteBatch)
         {
-            aSpriteBatch.Draw(mBorderTx, mScreenArea, Color.White);
-            aSpriteBatch.Draw(mInnerTx, new Rectangle(mScreenArea.X + 2, mScreenArea.Y + 2,
-                mScreenArea.Width - 4, mScreenArea.Height - 4), Color.White);
+            DrawBox(aSpriteBatch, mBorderTx, mInnerTx, mScreenArea);
             foreach (DropMenuList list in mTheList)
                 list.Draw(gameTime, aSpriteBatch);
         }

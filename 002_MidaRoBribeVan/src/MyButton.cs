@@ -16,7 +16,6 @@ namespace MidaRo.BribeVan
         // Public section
         //===============
         public static new String CLASS_NAME = typeof(MyButton).Name;
-        public const int BORDER = 2;
         public const int PAD_X = 12;
         public const int PAD_Y = 6;
 
@@ -70,10 +69,7 @@ namespace MidaRo.BribeVan
         //------
         public void Draw(GameTime gameTime, SpriteBatch aSpriteBatch)
         {
-            Rectangle inner = new Rectangle(mScreenArea.X + BORDER, mScreenArea.Y + BORDER,
-                mScreenArea.Width - 2 * BORDER, mScreenArea.Height - 2 * BORDER);
-            aSpriteBatch.Draw(mBorderTx, mScreenArea, Color.White);
-            aSpriteBatch.Draw(mIsHighlighted ? mHighlightTx : mInnerTx, inner, Color.White);
+            DrawBox(aSpriteBatch, mBorderTx, mIsHighlighted ? mHighlightTx : mInnerTx, mScreenArea);
             aSpriteBatch.DrawString(mFont, mText, new Vector2(mScreenArea.X + PAD_X, mScreenArea.Y + PAD_Y),
                 mIsHighlighted ? mHoverColor : mTextColor);
         }

@@ -40,9 +40,7 @@ namespace MidaRo.BribeVan
         //------
         public void Draw(GameTime gameTime, SpriteBatch aSpriteBatch)
         {
-            aSpriteBatch.Draw(mBorderTx, mScreenArea, Color.White);
-            aSpriteBatch.Draw(mInnerTx, new Rectangle(mScreenArea.X + 2, mScreenArea.Y + 2,
-                mScreenArea.Width - 4, mScreenArea.Height - 4), Color.White);
+            DrawBox(aSpriteBatch, mBorderTx, mInnerTx, mScreenArea);
             float textY = mScreenArea.Y + (mScreenArea.Height - mFont.MeasureString(mText).Y) / 2;
             aSpriteBatch.DrawString(mFont, mText, new Vector2(mScreenArea.X + 10, (int)textY), mTextColor);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using NLog;
 using MidaRo.ScLib;
 
@@ -84,6 +85,15 @@ namespace MidaRo.BribeVan
         //===============
         // Protected section
         //===============
+        //----------
+        // DrawBox - aArea filled with aBorderTx, and inside a 2 pixel border with aInnerTx
+        //----------
+        protected static void DrawBox(SpriteBatch aSpriteBatch, Texture2D aBorderTx, Texture2D aInnerTx, Rectangle aArea)
+        {
+            aSpriteBatch.Draw(aBorderTx, aArea, Color.White);
+            aSpriteBatch.Draw(aInnerTx, new Rectangle(aArea.X + 2, aArea.Y + 2, aArea.Width - 4, aArea.Height - 4), Color.White);
+        }
+
         protected static Logger logger = LogManager.GetCurrentClassLogger();
 
         protected String mName;
