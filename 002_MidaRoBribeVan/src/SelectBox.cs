@@ -77,8 +77,7 @@ namespace MidaRo.BribeVan
         //-------------
         public void PlacePieces()
         {
-            if (mTopIdx > Math.Max(0, mTheList.Count - RowsShown()))
-                mTopIdx = Math.Max(0, mTheList.Count - RowsShown());
+            mTopIdx = Math.Max(0, Math.Min(mTopIdx, mTheList.Count - mScreenArea.Height / mRowHeight));
             int rowWidth = mScreenArea.Width - mUpArrow.Width - 10;
             mUpArrow.MoveTo(mScreenArea.Right - mUpArrow.Width - 5, mScreenArea.Y + 5);
             mDownArrow.MoveTo(mScreenArea.Right - mDownArrow.Width - 5, mScreenArea.Bottom - mDownArrow.Height - 5);
