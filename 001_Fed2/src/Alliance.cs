@@ -107,6 +107,7 @@ namespace Fed2
     public void Set(Alliance from)
     {
       mName = from.mName;
+      mDisplayName = from.mDisplayName;
       mAllNum = from.mAllNum;
       mKills = from.mKills;
       mScore = from.mScore;
@@ -116,6 +117,9 @@ namespace Fed2
         mPlList = null;
       }
       mHumanMember = from.mHumanMember;
+      mSysOwned = from.mSysOwned;
+      mCurShips = from.mCurShips;
+      mComingShips = from.mComingShips;
     }
 
 
@@ -255,7 +259,7 @@ namespace Fed2
       try {
         // Creates the file or overwrites it. A failure to open the file or to build the XML is
         // logged and returns false.
-        StreamWriter sw = new StreamWriter(fileName);
+        using StreamWriter sw = new StreamWriter(fileName);
         string list = ToXML();
         sw.Write(list);
         sw.Close();
@@ -275,7 +279,7 @@ namespace Fed2
     public bool ReadFile(string fileName, bool translateClear)
     {
       try {
-        StreamReader sr = new StreamReader(fileName);
+        using StreamReader sr = new StreamReader(fileName);
         string xml = sr.ReadToEnd();
         sr.Close();
         // An empty file makes FromXML return null, so Set throws and the catch returns false. Set
@@ -340,7 +344,7 @@ namespace Fed2
       int xPix = (int)aColumnPos.X;
       // The first player line starts 5 pixels below the measured height of the title font.
       // Positions are cut to whole pixels.
-      float yF = aColumnPos.Y + aTitleFont.MeasureString(mName).Y + 5;
+      float yF = aColumnPos.Y + aTitleFont.MeasureString(mDisplayName).Y + 5;
       int yPix = (int)yF;
 
       for(x = 0; x < mPlList.GetCount(); x++) {

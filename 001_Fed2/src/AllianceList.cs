@@ -63,7 +63,9 @@ namespace Fed2
         public void Set( AllianceList from )
         {
             // Copies every Alliance with its copy constructor, so this list shares no Alliance
-            // objects with from. A null from throws, which ReadFile reports as false.
+            // objects with from. A null from throws before the list is cleared, which ReadFile
+            // reports as false.
+            if( from == null ) throw new ArgumentNullException( "from" );
             this.mAllList = new List<Alliance>( ); //! < Clear old list.
             for( int i=0; i<from.mAllList.Count; i++ )
             {
@@ -196,9 +198,9 @@ namespace Fed2
             {
                 MemoryStream sw = new MemoryStream();
                 XmlSerializer s = new XmlSerializer(typeof(AllianceList));
-                // Written as UTF-8 bytes with two-space indentation, then decoded back to a string
-                // below.
-                XmlTextWriter w = new XmlTextWriter(sw, Encoding.UTF8);
+                // Written as UTF-8 bytes with no byte-order mark and two-space indentation, then
+                // decoded back to a string below.
+                XmlTextWriter w = new XmlTextWriter(sw, new UTF8Encoding(false));
                 w.Formatting = Formatting.Indented;
                 w.Indentation = 2;
                 s.Serialize(w, this);
@@ -250,7 +252,7 @@ namespace Fed2
         {
             try
             {
-                StreamWriter mStreamWriter = new StreamWriter(fileName);
+                using StreamWriter mStreamWriter = new StreamWriter(fileName);
                 string XML = ToXML();
                 mStreamWriter.Write(XML);
                 mStreamWriter.Close();
@@ -270,7 +272,7 @@ namespace Fed2
         {
             try
             {
-                StreamReader mStreamReader = new StreamReader(fileName);
+                using StreamReader mStreamReader = new StreamReader(fileName);
                 string results = mStreamReader.ReadToEnd();
                 mStreamReader.Close();
                 // An empty file gives a null from FromXML, so Set throws and the method returns

@@ -120,6 +120,7 @@ public class AnimItem
         mImpulse = aFrom.mImpulse;
         mIntArg1 = aFrom.mIntArg1;
         mIntArg2 = aFrom.mIntArg2;
+        mIntArg3 = aFrom.mIntArg3;
         mStrArg1 = aFrom.mStrArg1;
     }
     #endregion
@@ -233,7 +234,7 @@ public class AnimItem
         try
         {
             // Creates the file, or overwrites it if it exists.
-            StreamWriter SW = new StreamWriter(fileName);
+            using StreamWriter SW = new StreamWriter(fileName);
             SW.Write(this.ToXML());
             SW.Close();
 
@@ -252,7 +253,7 @@ public class AnimItem
     {
         try
         {
-            StreamReader SR = new StreamReader(fileName);
+            using StreamReader SR = new StreamReader(fileName);
             string xmlText = SR.ReadToEnd();
             SR.Close();
             //

@@ -115,8 +115,9 @@ namespace Fed2
          */
         public void Set( AnimList aFrom )
         {
-            // Same deep copy as above. A null aFrom throws, and ReadFile relies on that to report
-            // failure.
+            // Same deep copy as above. A null aFrom throws before anything changes, and ReadFile
+            // relies on that to report failure.
+            if( aFrom == null ) throw new ArgumentNullException( "aFrom" );
             mTheList = new List<AnimItem>( );
             foreach (AnimItem item in aFrom.mTheList)
             {
@@ -438,8 +439,8 @@ namespace Fed2
         {
             try
             {
-                // If ToXML or Write throws, Close is skipped and the catch only returns false.
-                StreamWriter mStreamWriter = new StreamWriter( fileName );
+                // If ToXML or Write throws, the writer is disposed and the catch only returns false.
+                using StreamWriter mStreamWriter = new StreamWriter( fileName );
                 string XML = ToXML( );
                 mStreamWriter.Write( XML );
                 mStreamWriter.Close( );
@@ -456,7 +457,7 @@ namespace Fed2
         {
             try
             {
-                StreamReader mStreamReader = new StreamReader( fileName );
+                using StreamReader mStreamReader = new StreamReader( fileName );
                 string results = mStreamReader.ReadToEnd( );
                 mStreamReader.Close( );
                 // An empty file makes FromXML return null, so Set throws and ReadFile returns

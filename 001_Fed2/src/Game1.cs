@@ -732,7 +732,7 @@ namespace Fed2
             }
             catch (Exception ex)
             {
-                logger.Error("CreateScaledTexture: Failed to convert '" + aTexture.Name + "', ex: " + ex);
+                logger.Error("CreateScaledTexture: Failed to convert '" + aTexture?.Name + "', ex: " + ex);
                 return (null);
             }
         }

@@ -474,20 +474,19 @@ namespace Fed2
     private void GetShipCounts(PlanetItem pl, out Int32 friendlyCount, out Int32 enemyCount, out Int32 fedCount, out Int32 klgCount)
     {
       Int32 ocount = Utility.mUnits.CountShips(Player.SideColor.YELLOW, pl.IdValue, false, UnitItem.Mobility.BOTH);
-      // Yellow ships are added into fedCount, and on the white branch below they are added again
-      // into friendlyCount.
+      // Yellow ships are added into fedCount, which counts them on both branches below.
       fedCount = Utility.mUnits.CountShips(Player.SideColor.WHITE, pl.IdValue, false, UnitItem.Mobility.BOTH) + ocount;
       klgCount = Utility.mUnits.CountShips(Player.SideColor.RED, pl.IdValue, false, UnitItem.Mobility.BOTH);
 
       if (mCurPlayer.Side == Player.SideColor.WHITE)
       {
-        friendlyCount = fedCount + ocount;
+        friendlyCount = fedCount;
         enemyCount = klgCount;
       }//end if player
       else
       {
         friendlyCount = klgCount;
-        enemyCount = fedCount + ocount;
+        enemyCount = fedCount;
       }//end else computer
     }//end GetShipCounts
 

@@ -190,11 +190,11 @@ namespace Fed2
                     + tParms.DiffValue + ")", false, true);
             }
 
-            // Assumes at least one scenario loaded: with an empty list GetItem(0) on the box and
-            // the list below have nothing to return.
+            // With no scenario loaded nothing is checked and no description is shown.
             Utility.mScenarioList.CurIdxValue = 0;
             SelectItem tItem = this.mChooseScenarioBox.GetItem(0);
-            tItem.CheckBox.IsHighlighted = true;
+            if (tItem != null)
+                tItem.CheckBox.IsHighlighted = true;
 
             // make space for entire list...
             this.mChooseScenarioBox.PlacePieces();
@@ -202,7 +202,8 @@ namespace Fed2
             // load desc from scenario
             ScenarioItem tSc1 = Utility.mScenarioList.GetItem(
                 Utility.mScenarioList.CurIdxValue);
-            LoadDescFromScen(tSc1);
+            if (tSc1 != null)
+                LoadDescFromScen(tSc1);
 
             BaseScreen.logger.Info("");
             return;
@@ -243,6 +244,9 @@ namespace Fed2
             {
                 case "startbutton":
                     this.mStatusBar.SetText(DEFT_MSG, Color.Black);
+                    // With no scenario loaded there is nothing to start.
+                    if (Utility.mScenarioList.GetCurScenario() == null)
+                        break;
                     // Leaves this screen before the scenario is loaded and the turn state reset,
                     // so the main screen is entered last with fresh state.
                     LeaveScreen();

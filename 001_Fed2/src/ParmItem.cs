@@ -350,7 +350,7 @@ namespace Fed2
             try
             {
                 // An existing file at this path is overwritten.
-                StreamWriter tFile = new StreamWriter(fileName);
+                using StreamWriter tFile = new StreamWriter(fileName);
                 tFile.Write(this.ToXML());
                 tFile.Close();
             }
@@ -371,7 +371,7 @@ namespace Fed2
         {
             try
             {
-                StreamReader tFile = new StreamReader(fileName);
+                using StreamReader tFile = new StreamReader(fileName);
                 String xml = tFile.ReadToEnd();
                 tFile.Close();
                 // An empty file gives a null tObj. Set(null) then throws before changing any

@@ -345,9 +345,8 @@ namespace Fed2
         {
             try
             {
-                // The writer is not in a using block. If Write throws, the file handle stays open
-                // until finalization while the method returns false.
-                StreamWriter sw = new StreamWriter(fileName);
+                // If Write throws, the writer is disposed and the method returns false.
+                using StreamWriter sw = new StreamWriter(fileName);
                 sw.Write(this.ToXML());
                 sw.Close();
             }
@@ -365,7 +364,7 @@ namespace Fed2
             {
                 // The reader is closed only on success. A failure in ReadToEnd leaves the handle
                 // open.
-                StreamReader sr = new StreamReader(fileName);
+                using StreamReader sr = new StreamReader(fileName);
                 string stXML = sr.ReadToEnd();
                 sr.Close();
                 // A file that parses but holds no PlanetItem element, or an empty file, leads to

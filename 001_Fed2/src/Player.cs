@@ -178,6 +178,7 @@ namespace Fed2
 
         public Player(SideColor aSide, string aName, string aOwner, AiType aAi)
         {
+            Reset();
             Set(aSide, aName, aOwner, aAi);
         }
 
@@ -392,9 +393,11 @@ namespace Fed2
             SideColor col;
             try
             {
-                // A numeric string parses for any int, so out-of-range values such as 42 come back
-                // as an undefined SideColor cast rather than INVALID.
+                // A numeric string parses for any int, so out-of-range values such as 42 are
+                // refused here and come back as INVALID from the catch.
                 col = (SideColor)Enum.Parse(typeof(SideColor), aValue.ToString(), true);
+                if (!Enum.IsDefined(typeof(SideColor), col))
+                    throw new ArgumentOutOfRangeException("aValue");
                 return col;
             }
             catch (Exception)

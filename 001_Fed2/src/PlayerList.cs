@@ -210,9 +210,9 @@ namespace Fed2
         MemoryStream ms = new MemoryStream();
         var ser = new XmlSerializer(typeof (PlayerList));
 
-        // The XML goes through a UTF-8 writer into ms, and its bytes are decoded back into a
-        // string.
-        XmlTextWriter writer = new XmlTextWriter(ms, Encoding.UTF8);
+        // The XML goes through a UTF-8 writer with no byte-order mark into ms, and its bytes are
+        // decoded back into a string.
+        XmlTextWriter writer = new XmlTextWriter(ms, new UTF8Encoding(false));
         writer.Formatting = Formatting.Indented;
         writer.Indentation = 2;
         ser.Serialize(writer, this);

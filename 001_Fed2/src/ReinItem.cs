@@ -261,7 +261,7 @@ namespace Fed2 {
     public bool
     WriteFile(string fileName) {
       try {
-        StreamWriter tw = new StreamWriter(fileName);
+        using StreamWriter tw = new StreamWriter(fileName);
         // ToXML rethrows on failure, which lands in the catch below as a false return.
         tw.Write(ToXML());
         tw.Close();
@@ -277,7 +277,7 @@ namespace Fed2 {
     public bool
     ReadFile(string fileName) {
       try {
-        StreamReader tr = new StreamReader(fileName);
+        using StreamReader tr = new StreamReader(fileName);
         string xml = tr.ReadToEnd();
         tr.Close();
 
@@ -503,6 +503,7 @@ namespace Fed2 {
 
     public void
     Set(PlanetList aFrom) {
+      if (aFrom == null) throw new ArgumentNullException("aFrom");
       mTheList = new List<PlanetItem>();
       foreach (var item in aFrom.mTheList) {
         mTheList.Add(new PlanetItem(item));
@@ -880,7 +881,7 @@ namespace Fed2 {
     public bool
     WriteFile(string fileName) {
       try {
-        StreamWriter tw = new StreamWriter(fileName);
+        using StreamWriter tw = new StreamWriter(fileName);
         tw.Write(ToXML());
         tw.Close();
       }
@@ -895,13 +896,12 @@ namespace Fed2 {
     public bool
     ReadFile(string fileName) {
       try {
-        StreamReader tr = new StreamReader(fileName);
+        using StreamReader tr = new StreamReader(fileName);
         string xml = tr.ReadToEnd();
         tr.Close();
 
-        // On an empty file FromXML returns null. Set then throws after it has already put an empty
-        // list in mTheList, so this list ends up empty with its old mCurIdx while ReadFile returns
-        // false.
+        // On an empty file FromXML returns null. Set then throws before it changes anything, so
+        // this list keeps its items while ReadFile returns false.
         PlanetList temp = this.FromXML(xml);
         this.Set(temp);
       }

@@ -122,8 +122,9 @@ public class ReinList
     // fltsys:ReinList:Set:
     public void Set(ReinList aFrom)
     {
+        // A null aFrom throws here, before mTheList is replaced.
+        if (aFrom == null) throw new ArgumentNullException("aFrom");
         mTheList = new List<ReinItem>();
-        // A null aFrom throws here, after mTheList has already been replaced with an empty list.
         foreach (ReinItem item in aFrom.mTheList)
         {
             mTheList.Add(new ReinItem(item));
@@ -413,7 +414,7 @@ public class ReinList
         {
             // Creates or overwrites the file. Any failure here, including from ToXML, is logged
             // only at Info and reported as false.
-            StreamWriter outfile = new System.IO.StreamWriter(fileName);
+            using StreamWriter outfile = new System.IO.StreamWriter(fileName);
             outfile.Write(ToXML());
             outfile.Close();
         }
@@ -432,14 +433,13 @@ public class ReinList
     {
         try
         {
-            StreamReader infile = new System.IO.StreamReader(fileName);
+            using StreamReader infile = new System.IO.StreamReader(fileName);
             String xml = infile.ReadToEnd();
             infile.Close();
             ReinList myList = FromXML(xml);
-            // An empty file makes FromXML return null. Set has already swapped in a new empty list
-            // before it reads from that null, so the throw lands in the catch with the items gone
-            // and mCurIdx unchanged. A deserialization failure throws earlier, inside FromXML, and
-            // leaves this list untouched.
+            // An empty file makes FromXML return null. Set throws on that null before it changes
+            // anything, so the throw lands in the catch with this list untouched. A
+            // deserialization failure throws earlier, inside FromXML, and leaves it untouched too.
             Set(myList);
         }
         catch (Exception ex)

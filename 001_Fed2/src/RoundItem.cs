@@ -149,9 +149,10 @@ namespace Fed2
             logger.Log(aLevel, temp);
         }   // Logit
         /// <summary>
-        /// Below MINIMUM, the nested ship and target are logged one depth lower: MAX stays MAX,
-        /// FULL becomes MODERATE and MODERATE becomes MINIMUM. Any other depth prints "unknown". At
-        /// MAX the target's own target is followed in turn.
+        /// Below MINIMUM, the nested ship and target are logged one depth lower: MAX stays MAX for
+        /// the ship, FULL becomes MODERATE and MODERATE becomes MINIMUM. Any other depth prints
+        /// "unknown". At MAX the target is logged at FULL, so items that target each other end the
+        /// chain.
         /// </summary>
         public string LogitDetailToString(NLog.LogLevel aLevel, string aIndent, string aHeader, LogDocDepth aDepth)
         {
@@ -200,7 +201,7 @@ namespace Fed2
                 switch (aDepth)
                 {
                     case LogDocDepth.MAX:
-                        temp = mTarget.LogitDetailToString(aLevel, aIndent + "    ", "", aDepth);
+                        temp = mTarget.LogitDetailToString(aLevel, aIndent + "    ", "", LogDocDepth.FULL);
                         break;
                     case LogDocDepth.FULL:
                         temp = mTarget.LogitDetailToString(aLevel, aIndent + "    ", "", LogDocDepth.MODERATE);
@@ -279,7 +280,7 @@ namespace Fed2
         {
             try
             {
-                StreamWriter str = new StreamWriter(fileName);
+                using StreamWriter str = new StreamWriter(fileName);
                 str.Write(ToXML());
                 str.Close();
             }
@@ -302,7 +303,7 @@ namespace Fed2
         {
             try
             {
-                StreamReader str = new StreamReader(fileName);
+                using StreamReader str = new StreamReader(fileName);
                 String contents = str.ReadToEnd();
                 str.Close();
                 RoundItem temp = FromXML(contents);
@@ -385,14 +386,15 @@ namespace Fed2
         {
             logger.Info("BuildSample: aValue='" + aValue + "'");
 
-            // For values 1 to 3, the impulse, sort order, id and explode value all equal aValue.
+            // For values 1 to 3, the impulse, sort order, id and explode value all equal aValue,
+            // and the target is the sample one lower (a reset item for 1).
             if (aValue == 1)        // KM #9
             {
                 int imp = 1;
                 int sor = 1;
                 int ids = 1;
                 UnitItem usrc = new UnitItem(UnitItem.BuildSample(aValue));
-                RoundItem rsri = new RoundItem(RoundItem.BuildSample(aValue));
+                RoundItem rsri = new RoundItem(RoundItem.BuildSample(aValue - 1));
                 int exp = 1;
                 return new RoundItem(imp, sor, ids, usrc, rsri, exp);
             }
@@ -402,7 +404,7 @@ namespace Fed2
                 int sor = 2;
                 int ids = 2;
                 UnitItem usrc = new UnitItem(UnitItem.BuildSample(aValue));
-                RoundItem rsri = new RoundItem(RoundItem.BuildSample(aValue));
+                RoundItem rsri = new RoundItem(RoundItem.BuildSample(aValue - 1));
                 int exp = 2;
                 return new RoundItem(imp, sor, ids, usrc, rsri, exp);
             }
@@ -412,7 +414,7 @@ namespace Fed2
                 int sor = 3;
                 int ids = 3;
                 UnitItem usrc = new UnitItem(UnitItem.BuildSample(aValue));
-                RoundItem rsri = new RoundItem(RoundItem.BuildSample(aValue));
+                RoundItem rsri = new RoundItem(RoundItem.BuildSample(aValue - 1));
                 int exp = 3;
                 return new RoundItem(imp, sor, ids, usrc, rsri, exp);
             }
@@ -589,7 +591,7 @@ namespace Fed2
             if (returnItem == null)
                 logger.Error("sel_target: no target");
             else
-                logger.Trace("sel_target: returning tgi:\n", returnItem.ToString());
+                logger.Trace("sel_target: returning tgi:\n" + returnItem.ToString());
             return returnItem;
         }   // SelectTarget
 

@@ -186,6 +186,8 @@ namespace Fed2
         }
         public void Set(RoundList aFrom)
         {
+            // A null aFrom throws before anything changes.
+            if (aFrom == null) throw new ArgumentNullException("aFrom");
             mTheList = new List<RoundItem>();
             foreach (RoundItem item in aFrom.mTheList)
             {
@@ -572,7 +574,7 @@ namespace Fed2
         {
             try
             {
-                StreamWriter writer = new StreamWriter(fileName);
+                using StreamWriter writer = new StreamWriter(fileName);
                 writer.Write(ToXML());
                 writer.Close();
             }
@@ -587,7 +589,7 @@ namespace Fed2
         {
             try
             {
-                StreamReader reader = new StreamReader(fileName);
+                using StreamReader reader = new StreamReader(fileName);
                 String xml = reader.ReadToEnd();
                 reader.Close();
                 // An empty file gives a null result, and Set then throws. That is caught below and
@@ -779,7 +781,7 @@ namespace Fed2
             int curIdx = 0;
             foreach (RoundItem rund in mTheList)
             { // unit fires, others are just on screen
-                if (rund.TargetValue != null)
+                if (rund.TargetValue != null && rund.NeedFire(mCurImpulse))
                 { // the fl, kg or rt must be firing something
                     UnitItem item = rund.ShipValue;
                     // The beam starts at the center of the shooter's screen rectangle. Integer
@@ -815,14 +817,15 @@ namespace Fed2
             }
         }
         /// <summary>
-        /// This method returns the count of ships that need to fire in the current impulse.
+        /// This method returns the count of ships that need to fire at a target in the current
+        /// impulse.
         /// </summary>
         private int CountShipsFiring()
         {
             int count = 0;
             foreach (RoundItem item in mTheList)
             {
-                if (item.NeedFire(mCurImpulse))
+                if (item.NeedFire(mCurImpulse) && item.TargetValue != null)
                 { // we need to fire this one
                     count++;
                 }

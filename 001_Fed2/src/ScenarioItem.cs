@@ -372,7 +372,7 @@ public class ScenarioItem
         {
             // Creates the file, or overwrites it if it exists. Any failure, including from ToXML,
             // is logged at Info and returned as false.
-            StreamWriter SW = new StreamWriter(fileName);
+            using StreamWriter SW = new StreamWriter(fileName);
             SW.Write(ToXML());
             SW.Close();
 
@@ -390,7 +390,7 @@ public class ScenarioItem
     {
         try
         {
-            StreamReader SR = new StreamReader(fileName);
+            using StreamReader SR = new StreamReader(fileName);
             string xmlText = SR.ReadToEnd();
             SR.Close();
             //

@@ -123,8 +123,9 @@ public class ScenarioList
     // fltsys:ScenarioList:Set:
     public void Set(ScenarioList aFrom)
     {
+        // A null aFrom throws here, before mTheList is replaced.
+        if (aFrom == null) throw new ArgumentNullException("aFrom");
         mTheList = new List<ScenarioItem>();
-        // A null aFrom throws here, after mTheList has already been replaced with an empty list.
         foreach (ScenarioItem item in aFrom.mTheList)
         {
             mTheList.Add(new ScenarioItem(item));
@@ -440,7 +441,7 @@ public class ScenarioList
         {
             // Creates or overwrites the file. Any failure here, including one thrown by ToXML, is
             // logged only at Info and reported as false.
-            StreamWriter outfile = new System.IO.StreamWriter(fileName);
+            using StreamWriter outfile = new System.IO.StreamWriter(fileName);
             outfile.Write(ToXML());
             outfile.Close();
         }
@@ -459,14 +460,13 @@ public class ScenarioList
     {
         try
         {
-            StreamReader infile = new System.IO.StreamReader(fileName);
+            using StreamReader infile = new System.IO.StreamReader(fileName);
             String xml = infile.ReadToEnd();
             infile.Close();
             ScenarioList myList = FromXML(xml);
-            // An empty file makes FromXML return null. Set has already swapped in a new empty list
-            // before it reads from that null, so the throw lands in the catch with the items gone
-            // and mCurIdx unchanged. A deserialization failure throws earlier, inside FromXML, and
-            // leaves this list untouched.
+            // An empty file makes FromXML return null. Set throws on that null before it changes
+            // anything, so the throw lands in the catch with this list untouched. A
+            // deserialization failure throws earlier, inside FromXML, and leaves it untouched too.
             Set(myList);
         }
         catch (Exception ex)

@@ -307,8 +307,8 @@ namespace Fed2
 		{
 			try
 			{
-				// On an exception, the catch returns false and the writer is not closed.
-				StreamWriter sw = new StreamWriter( fileHumanName );
+				// On an exception, the writer is disposed and the catch returns false.
+				using StreamWriter sw = new StreamWriter( fileHumanName );
 				sw.Write( ToXML( ) );
 				sw.Close( );
 			}
@@ -325,7 +325,7 @@ namespace Fed2
 		{
 			try
 			{
-				StreamReader sr = new StreamReader( fileHumanName );
+				using StreamReader sr = new StreamReader( fileHumanName );
 				string xml = sr.ReadToEnd();
 				sr.Close();
 
@@ -774,11 +774,10 @@ namespace Fed2
 				case 10: aPoint = ScreenDimensions.PercentToClient( 57, 82 ); break;
 				case 11: aPoint = ScreenDimensions.PercentToClient( 52, 92 ); break;
 				default: x = ( ScreenDimensions.mClientWidth - 1200 );
-						y = ( ScreenDimensions.mClientHeight - 50 ); break;
+						y = ( ScreenDimensions.mClientHeight - 50 ); return;
 			}
 
-			// This overwrites x and y set by the default case, so an index outside 0 to 11 centres
-			// on Point.Zero.
+			// The default case returns first, so an index outside 0 to 11 keeps its x and y.
 			Utility.CenterToUpperLeft( aPoint.X, aPoint.Y, aWidth, aHeight, out x, out y );
 		}
 
@@ -803,11 +802,10 @@ namespace Fed2
 				case  9: aPoint = ScreenDimensions.PercentToClient( 41, 70 ); break;
 				case 10: aPoint = ScreenDimensions.PercentToClient( 36, 80 ); break;
 				case 11: aPoint = ScreenDimensions.PercentToClient( 31, 90 ); break;
-				default: x = ( ScreenDimensions.mClientArea.X + 1200 ); y = ( ScreenDimensions.mClientArea.Y + 500 ); break;
+				default: x = ( ScreenDimensions.mClientArea.X + 1200 ); y = ( ScreenDimensions.mClientArea.Y + 500 ); return;
 			}
 
-			// As in SetFedShipBasePos, x and y from the default case are overwritten here, and an
-			// unknown index centres on Point.Zero.
+			// As in SetFedShipBasePos, the default case returns first with its own x and y.
 			Utility.CenterToUpperLeft( aPoint.X, aPoint.Y, aWidth, aHeight, out x, out y );
 		}
 

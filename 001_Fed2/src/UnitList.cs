@@ -150,8 +150,9 @@ namespace Fed2
         /// <param name="aFrom">The object to copy</param>
         public void Set(UnitList aFrom)
         {
+            // aFrom must not be null, or this throws before anything changes.
+            if (aFrom == null) throw new ArgumentNullException("aFrom");
             mTheList = new List<UnitItem>();
-            // aFrom must not be null, or this line throws NullReferenceException.
             foreach (UnitItem ui in aFrom.mTheList)
             {
                 mTheList.Add(new UnitItem(ui));
@@ -725,7 +726,7 @@ namespace Fed2
         {
             try
             {
-                StreamWriter myWriter = new StreamWriter(fileName);
+                using StreamWriter myWriter = new StreamWriter(fileName);
                 myWriter.Write(ToXML());
                 myWriter.Close();
             }
@@ -745,7 +746,7 @@ namespace Fed2
         {
             try
             {
-                StreamReader myReader = new StreamReader(fileName);
+                using StreamReader myReader = new StreamReader(fileName);
                 string xmlString = myReader.ReadToEnd();
                 myReader.Close();
                 UnitList obj = FromXML(xmlString);
@@ -1122,10 +1123,9 @@ namespace Fed2
             // First, find all the klingon ships and for those at home, everything spots
             for (int tfNum = 1; tfNum < 20; tfNum++)
             {
-                // GetTfNum returns the first ship in list order that carries this number, from any
-                // alliance. The hiding decision rests on whether that one ship belongs to alliance
-                // 2.
-                UnitItem ui = GetTfNum(tfNum);
+                // TF numbers are per side, so this takes the first alliance 2 ship in list order
+                // that carries this number.
+                UnitItem ui = mTheList.Find(u => u.TfNumValue == tfNum && u.GetOwningAllianceNum() == 2);
                 if ((ui != null) && (ui.GetOwningAllianceNum() == 2))
                 {
                     // ui is the first klingon ship in a TF with this tfNum, so check out the planet
@@ -1147,9 +1147,9 @@ namespace Fed2
                         {
                             foreach (UnitItem ui2 in mTheList)
                             {
-                                // Hiding applies to every ship with this TF number, whatever its
-                                // owner. Immobile ones are the exception and stay spotted.
-                                if ((ui2.TfNumValue == tfNum) && (ui2.MobilityType() != UnitItem.Mobility.IMMOBILE))
+                                // Hiding applies to every alliance 2 ship with this TF number.
+                                // Immobile ones are the exception and stay spotted.
+                                if ((ui2.TfNumValue == tfNum) && (ui2.GetOwningAllianceNum() == 2) && (ui2.MobilityType() != UnitItem.Mobility.IMMOBILE))
                                 {
                                     ui2.TfSpotValue = false;
                                 }

@@ -208,7 +208,7 @@ namespace Fed2
 
             try
             {
-                StreamWriter str = new StreamWriter(fileName);
+                using StreamWriter str = new StreamWriter(fileName);
                 str.Write(this.ToXML());
                 str.Close();
             }
@@ -231,7 +231,7 @@ namespace Fed2
 
             try
             {
-                StreamReader str = new StreamReader(fileName);
+                using StreamReader str = new StreamReader(fileName);
                 String contents = str.ReadToEnd();
                 str.Close();
                 Set(FromXML(contents));

@@ -85,6 +85,45 @@ namespace Fed2.Tests
         }
 
         [Fact]
+        public void StartGameTakesTheScenarioAlliancesWhole()
+        {
+            mFx.Menu("File", "New Scenario");
+            Alliance fed = Utility.mScenarioList.GetCurScenario().AllianceListValue.GetItem(0);
+            fed.DisplayName = "United Federation";
+            fed.SysOwned = 3;
+            fed.CurShips = 5;
+            fed.ComingShips = 2;
+            mFx.Click(GameFixture.Surface(Utility.mNewScenarioScreen, "startbutton"));
+            Alliance loaded = Utility.mAllList.GetItem(0);
+            Assert.Equal(new object[] { "United Federation", 3, 5, 2 },
+                new object[] { loaded.DisplayName, loaded.SysOwned, loaded.CurShips, loaded.ComingShips });
+        }
+
+        [Fact]
+        public void NoScenariosGiveAnEmptyListAndNothingToStart()
+        {
+            string[] files = Directory.GetFiles("Scenarios", "*.sce");
+            Directory.CreateDirectory("away");
+            foreach (string f in files)
+                File.Move(f, Path.Combine("away", Path.GetFileName(f)), true);
+            try
+            {
+                Utility.mNewScenarioScreen = new NewScenarioScreen();
+                mFx.Menu("File", "New Scenario");
+                Assert.Empty(Box("choose").TheList);
+                Assert.Empty(Box("desc").TheList);
+                mFx.Click(GameFixture.Surface(Utility.mNewScenarioScreen, "startbutton"));
+                Assert.Equal(Utility.GameScreen.NEWGAME, Utility.mCurrentScreen);
+            }
+            finally
+            {
+                foreach (string f in files)
+                    File.Move(Path.Combine("away", Path.GetFileName(f)), f, true);
+                Utility.mNewScenarioScreen = new NewScenarioScreen();
+            }
+        }
+
+        [Fact]
         public void UnreadableScenarioIsLoggedAndLeftOut()
         {
             int count = Directory.GetFiles("Scenarios", "*.sce").Length;

@@ -114,6 +114,42 @@ namespace Fed2.Tests
         }
 
         [Fact]
+        public void SpottingRollsForKlingonTaskForcesAndHidesOnlyThem()
+        {
+            mFx.StartScenario("Border Patrol");
+            mFx.ToOrders();
+            UnitItem klg = Units(u => u.OwnerValue == Player.SideColor.RED && u.TfNumValue == 1)[0];
+            UnitItem fed = FedShipsAt(Utility.mPlanets.GetCurrentItem())[0];
+            Assert.True(Utility.mUnits.FindId(fed.IdValue) < Utility.mUnits.FindId(klg.IdValue));
+            fed.TfNumValue = 1;
+            ParmItem parms = Utility.mScenarioList.GetCurScenario().ScenParmValue;
+            int spot = parms.SpotValue;
+            parms.SpotValue = 0;
+            try { Utility.mUnits.KlingonSpot(); }
+            finally { parms.SpotValue = spot; }
+            Assert.False(klg.TfSpotValue);
+            Assert.True(fed.TfSpotValue);
+        }
+
+        [Fact]
+        public void HalkanShipsCountOnceInABattle()
+        {
+            mFx.StartScenario("Halkan Alliance");
+            mFx.ToOrders();
+            PlanetItem pl = Utility.mPlanets.GetItem(0);
+            foreach (UnitItem hal in Units(u => u.OwnerValue == Player.SideColor.YELLOW))
+                hal.ToIdValue = pl.IdValue;
+            object[] counts = new object[] { pl, 0, 0, 0, 0 };
+            typeof(MainScreen).GetMethod("GetShipCounts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(Utility.mMainScreen, counts);
+            int white = Units(u => u.ToIdValue == pl.IdValue && u.OwnerValue == Player.SideColor.WHITE).Count;
+            int yellow = Units(u => u.ToIdValue == pl.IdValue && u.OwnerValue == Player.SideColor.YELLOW).Count;
+            Assert.True(yellow > 0);
+            Assert.Equal(white + yellow, counts[3]);
+            Assert.Equal(counts[3], counts[1]);
+        }
+
+        [Fact]
         public void OrdersHoverSelectWarpAndRepair()
         {
             mFx.StartScenario("Border Patrol");

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Fed2;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -71,6 +72,47 @@ namespace Fed2.Tests
             Assert.Single(sheets);
             Assert.Equal(1, sheets[0].FindName("highlighted"));
             Assert.Equal(-1, sheets[0].FindName("nosuch"));
+        }
+
+        [Fact]
+        public void AllianceAndPlayerListsKeepTheirPlayersThroughFilesAndXml()
+        {
+            AllianceList alliances = new AllianceList(Utility.mScenarioList.GetItem(0).AllianceListValue);
+            File.WriteAllText("empty.xml", "");
+            Assert.False(alliances.ReadFile("empty.xml"));
+            Assert.Equal(2, alliances.GetCount());
+
+            PlayerList players = alliances.GetItem(0).PlList;
+            Player added = players.AddPlayer(Player.SideColor.BLUE, "Support Force", "c", Player.AiType.NORMAL);
+            Assert.Contains("Msg Cnt=0", added.ToString());
+            PlayerList back = players.FromXML(players.ToXML());
+            Assert.Equal(new[] { "Federation", "Support Force" }, back.TheList.Select(p => p.Name));
+        }
+
+        [Fact]
+        public void BattleItemsCopyLogAndPlaceTheirFire()
+        {
+            mFx.ToIntro();
+            mFx.StartScenario("Border Patrol");
+            AnimItem retreat = new AnimItem();
+            retreat.CreateKlgRetreat(UnitItem.BuildSample(1));
+            Assert.Equal(-100, GameFixture.Field(new AnimItem(retreat), "mIntArg3"));
+
+            // Each sample targets the one below it; items that target each other still log.
+            RoundItem a = RoundItem.BuildSample(3), b = a.TargetValue;
+            Assert.Equal(1, b.TargetValue.ImpulseValue);
+            b.TargetValue = a;
+            Assert.EndsWith("End of RoundItem" + System.Environment.NewLine,
+                a.LogitDetailToString(NLog.LogLevel.Info, "", "", IdLibrary.LogDocDepth.MAX));
+
+            // Only an item that fires this impulse draws a beam: b (impulse 2) holds a target
+            // but waits.
+            RoundList rounds = new RoundList();
+            rounds.AddItem(b);
+            rounds.AddItem(new RoundItem(1, 1, 1, UnitItem.BuildSample(1), b, -1));
+            rounds.CurImpulseValue = 1;
+            rounds.StartImpulse();
+            Assert.Equal(2, ((VertexPositionColor[])GameFixture.Field(rounds, "mVertices")).Length);
         }
 
         private static Color[] Pixels(string aName) { return Pixels(Utility.mTextureList.GetTexture2D(aName)); }
