@@ -210,8 +210,7 @@ namespace MidaRo.BribeVan
                     break;
                 case "DropMenuBar":
                     DropMenuBar aBar = (DropMenuBar)aCurrentArea;
-                    // For a DropMenuBar, this calls ClearExisting, not a NewMouseLoc method.
-                    aBar.ClearExisting(aCurrentX, aCurrentY);
+                    aBar.NewMouseLoc(aCurrentX, aCurrentY);
                     break;
                 default:
                     break;

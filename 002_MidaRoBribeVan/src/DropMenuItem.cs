@@ -58,6 +58,7 @@ namespace MidaRo.BribeVan
         public String Desc { get { return mDesc; } set { mDesc = value; } }
         public String Command { get { return mCommand; } set { mCommand = value; } }
         public Rectangle Rect { get { return mRect; } set { mRect = value; } }
+        [XmlIgnore]
         public SpriteFont FontValue { get { return mFont; } set { mFont = value; } }
         public Color TextColor { get { return mTextColor; } set { mTextColor = value; } }
         public Boolean IsActive { get { return mIsActive; } set { mIsActive = value; } }
@@ -127,8 +128,7 @@ namespace MidaRo.BribeVan
                 mRect = from.mRect;
                 mFont = from.mFont;
                 mTextColor = from.mTextColor;
-                // The text origin is not copied. A copied item draws at the origin until it is
-                // propagated again.
+                mULText = from.mULText;
                 mIsActive = from.mIsActive;
             }
         }

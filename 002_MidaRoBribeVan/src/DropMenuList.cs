@@ -50,6 +50,7 @@ namespace MidaRo.BribeVan
         /// <summary>
         /// Font for Drop Down Items.
         /// </summary>
+        [XmlIgnore]
         public SpriteFont FontValue
         {
             get { return mFont; }
@@ -454,14 +455,14 @@ namespace MidaRo.BribeVan
 
                 MemoryStream memStream = new MemoryStream();
                 XmlSerializer xs = new XmlSerializer(typeof(DropMenuList));
-                XmlTextWriter xmlWriter = new XmlTextWriter(memStream, Encoding.UTF8);
+                XmlTextWriter xmlWriter = new XmlTextWriter(memStream, new UTF8Encoding(false));
                 xmlWriter.Formatting = Formatting.Indented;
                 xmlWriter.Indentation = 2;
                 xs.Serialize(xmlWriter, this);
                 // The base stream is the same MemoryStream the writer was given. ToArray returns
                 // the whole buffer whatever its position, so all of the serialized bytes are read.
                 memStream = (MemoryStream)xmlWriter.BaseStream;
-                // The UTF-8 decode converts the bytes written with Encoding.UTF8 back into a
+                // The UTF-8 decode converts the bytes, written with no byte-order mark, back into a
                 // string for the caller.
                 string Xml = UTF8ByteArrayToString(memStream.ToArray());
                 return Xml;
@@ -528,7 +529,7 @@ namespace MidaRo.BribeVan
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
+                using StreamWriter sw = new StreamWriter(fileName);
                 string str = ToXML();
                 sw.Write(str);
                 sw.Close();
@@ -550,7 +551,7 @@ namespace MidaRo.BribeVan
         {
             try
             {
-                StreamReader sr = new StreamReader(fileName);
+                using StreamReader sr = new StreamReader(fileName);
                 string str = sr.ReadToEnd();
                 sr.Close();
 

@@ -44,6 +44,7 @@ namespace MidaRo.BribeVan
         //-----------------
         public int Width { get { return mImSprite.Width; } }
         public int Height { get { return mImSprite.Height; } }
+        [XmlIgnore]
         public GmMultiSprite ImSprite { get { return mImSprite; } set { mImSprite = value; } }
         public Vector2 Loc { get { return mLoc; } set { mLoc = value; } }
         public Boolean IsHighlighted { get { return mIsHighlighted; } set { mIsHighlighted = value; } }
@@ -183,15 +184,14 @@ namespace MidaRo.BribeVan
             {
                 MemoryStream memoryStream = new MemoryStream();
                 XmlSerializer xs = new XmlSerializer(typeof(MyImageButton));
-                XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
+                XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, new UTF8Encoding(false));
                 xmlTextWriter.Formatting = System.Xml.Formatting.Indented;
                 xmlTextWriter.Indentation = 2;
                 xs.Serialize(xmlTextWriter, this);
                 // The BaseStream is the same MemoryStream passed in above. Reading it back gets
                 // the bytes written so far.
                 memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-                // UTF8Encoding.GetString keeps any byte-order mark the writer emitted as a leading
-                // U+FEFF character in the string.
+                // The writer emits no byte-order mark, so the string starts with the declaration.
                 String XmlizedString = UTF8ByteArrayToString(memoryStream.ToArray());
                 return XmlizedString;
             }
@@ -250,9 +250,9 @@ namespace MidaRo.BribeVan
         {
             try
             {
-                // If ToXML throws, the writer is never closed. The file may be left created but
-                // empty, and the method returns false.
-                StreamWriter writer = new StreamWriter(fileName);
+                // If ToXML throws, the writer is disposed. The file may be left created but empty,
+                // and the method returns false.
+                using StreamWriter writer = new StreamWriter(fileName);
                 String xml = ToXML();
                 writer.Write(xml);
                 writer.Close();
@@ -272,7 +272,7 @@ namespace MidaRo.BribeVan
         {
             try
             {
-                StreamReader reader = new StreamReader(fileName);
+                using StreamReader reader = new StreamReader(fileName);
                 String xml = reader.ReadToEnd();
                 reader.Close();
                 // FromXML builds a separate button, and Set copies it into this instance. This

@@ -77,6 +77,7 @@ namespace MidaRo.BribeVan
         /// <summary>
         /// Pointer to the FenmenixContent.Font we're using internally
         /// </summary>
+        [XmlIgnore]
         public SpriteFont FontValue
         {
             get { return mFont; }
@@ -132,6 +133,7 @@ namespace MidaRo.BribeVan
         /// <param name="aCheckBox"></param>
         public SelectItem(string aDesc, MyImageButton aCheckBox)
         {
+            Reset();
             Set(aDesc, aCheckBox);
         }
 
@@ -192,10 +194,8 @@ namespace MidaRo.BribeVan
         /// <param name="aCheckBox">Missing targets.</param>
         public void Set(string aDesc, MyImageButton aCheckBox)
         {
-            // Reset runs first, so the rect, font and colour go back to their defaults while only
-            // the description and check box are set.
-            Reset();
-
+            // Only the description and check box change; the rect, font, colour and text position
+            // stay as they were.
             mDesc = aDesc;
             if (mDesc == null) mDesc = "";
             mCheckBox = aCheckBox;
@@ -219,6 +219,7 @@ namespace MidaRo.BribeVan
                 }
                 else mCheckBox = null;
                 mRect = from.mRect;
+                mULText = from.mULText;
                 mFont = from.mFont;
                 mTextColor = from.mTextColor;
             }

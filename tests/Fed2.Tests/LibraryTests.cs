@@ -35,6 +35,12 @@ namespace Fed2.Tests
             mFx.MoveTo(600, 500);
             Assert.False(file.IsExpanded);
             Assert.NotEqual(Color.Green, exit.TextColor);
+
+            // A screen handed the bar highlights and clears it as the bar does.
+            Utility.mIntroScreen.NewMouseLoc(Utility.mMenuBar, 0, -2);
+            Assert.True(file.IsExpanded);
+            Utility.mIntroScreen.ClearExisting(Utility.mMenuBar, 0, -2);
+            Assert.False(file.IsExpanded);
         }
 
         [Fact]
@@ -111,6 +117,24 @@ namespace Fed2.Tests
             box.MouseClick(code);
             box.MouseClick(code);
             Assert.Equal(box.GetItem(0).Rect.Y, box.ScreenAreaValue.Y);
+        }
+
+        [Fact]
+        public void SelectItemKeepsItsLookWhenRetextedOrCopiedAndItemsWriteXml()
+        {
+            MyImageButton check = new MyImageButton(Vector2.Zero, Utility.mTextureList.GetTexture2D("CheckBox"), "checkboxstrip.xml");
+            SelectItem item = new SelectItem("Border Patrol", check, Rectangle.Empty, Utility.GetArialBoldFont(3), Color.Yellow);
+            item.AlignTo(300, 400, 500, 40);
+            item.Set("Halkan Alliance", item.CheckBox);
+            SelectItem copy = new SelectItem(item);
+            Color[] pixels = mFx.Render(b => copy.Draw(null, b));
+            int[] lit = Enumerable.Range(0, 1280 * 800).Where(i => pixels[i] != Color.Black).ToArray();
+            Assert.Contains(lit, i => i % 1280 > 300 + check.Width + 10);
+            Assert.All(lit, i => Assert.InRange(i / 1280, 400, 439));
+
+            Assert.Equal("Halkan Alliance", new SelectItem().FromXML(copy.ToXML()).Desc);
+            DropMenuItem exit = GameFixture.MenuItem("File", "Exit");
+            Assert.Equal("exit", new DropMenuItem().FromXML(exit.ToXML()).Command);
         }
 
         [Fact]
