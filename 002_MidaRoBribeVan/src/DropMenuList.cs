@@ -107,9 +107,9 @@ namespace MidaRo.BribeVan
     /// <summary>
     /// Construct from given list and default colors and font.
     /// </summary>
-    /// <param name="aHeaderItem">Missing targets.</param>
-    /// <param name="aFont">Missing targets.</param>
-    /// <param name="aTextColor">Missing targets.</param>
+    /// <param name="aHeaderItem">The header item, copied.</param>
+    /// <param name="aFont">Font for the item text.</param>
+    /// <param name="aTextColor">Colour of the item text.</param>
     public DropMenuList(DropMenuItem aHeaderItem, SpriteFont aFont, Color aTextColor, Texture2D aBorderColor, Texture2D aInnerColor)
     {
             Reset();
@@ -134,7 +134,7 @@ namespace MidaRo.BribeVan
         /// <summary>
         /// Construct from given list.
         /// </summary>
-        /// <param name="aHeaderItem">Missing targets.</param>
+        /// <param name="aHeaderItem">The header item, copied.</param>
         public DropMenuList(DropMenuItem aHeaderItem)
         {
             Reset();
@@ -782,7 +782,7 @@ namespace MidaRo.BribeVan
         /// <summary>
         /// Draw this item when we have a content manager set.
         /// </summary>
-        /// <param name="aSpriteBatch">Missing targets.</param>
+        /// <param name="aSpriteBatch">The batch to draw with.</param>
         public void Draw(GameTime gameTime, SpriteBatch aSpriteBatch)
         {
 

@@ -36,7 +36,7 @@ namespace MidaRo.BribeVan
         private Rectangle mRect;
 
         /// <summary>
-        /// Upper left position where some FenmenixContent.Font would start including its baseline. (Updated via AlignTo)
+        /// Upper left position where a SpriteFont would start including its baseline. (Updated via AlignTo)
         /// </summary>
         private Vector2 mULText;
 
@@ -75,7 +75,7 @@ namespace MidaRo.BribeVan
         }
 
         /// <summary>
-        /// Pointer to the FenmenixContent.Font we're using internally
+        /// Pointer to the SpriteFont we're using internally
         /// </summary>
         [XmlIgnore]
         public SpriteFont FontValue
@@ -94,7 +94,7 @@ namespace MidaRo.BribeVan
         }
 
         /// <summary>
-        /// Upper left position where some FenmenixContent.Font would start including its baseline.
+        /// Upper left position where a SpriteFont would start including its baseline.
         /// </summary>
         public Vector2 ULText
         {
@@ -190,8 +190,8 @@ namespace MidaRo.BribeVan
         /// <summary>
         /// When we just want to set one text item, use this method so we don't have to set the Font and color over and over.
         /// </summary>
-        /// <param name="aDesc">Missing targets.</param>
-        /// <param name="aCheckBox">Missing targets.</param>
+        /// <param name="aDesc">Description of item in list.</param>
+        /// <param name="aCheckBox">Checkbox for item (can be null), kept as given.</param>
         public void Set(string aDesc, MyImageButton aCheckBox)
         {
             // Only the description and check box change; the rect, font, colour and text position
@@ -418,7 +418,7 @@ namespace MidaRo.BribeVan
         /// <summary>
         /// Draw this item when we have a content manager set.
         /// </summary>
-        /// <param name="aSpriteBatch">Missing targets.</param>
+        /// <param name="aSpriteBatch">The batch to draw with.</param>
         public void Draw(GameTime gameTime, SpriteBatch aSpriteBatch)
         {
             Color myColor = mTextColor;
