@@ -127,7 +127,6 @@ namespace MidaRo.BribeVan
             // Both outputs stay 0 unless a SelectBox or DropMenuBar reports a sub-position.
             newX = 0;
             newY = 0;
-            SurfaceItem retItem;
             // The first item in list order that contains the mouse wins, so overlapping items
             // depend on load order.
             foreach (SurfaceItem item in mSurfaces)
@@ -151,8 +150,7 @@ namespace MidaRo.BribeVan
                             break;
                     }
 
-                    retItem = item;
-                    return retItem;
+                    return item;
                 }
 
             }

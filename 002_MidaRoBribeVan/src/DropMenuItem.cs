@@ -224,13 +224,13 @@ namespace MidaRo.BribeVan
                 textSize = new Vector2(5.0f, 10.0f);
             }
 
-            int letsHeight = aBarBox.Height;
+            int barHeight = aBarBox.Height;
             mRect = new Rectangle((int)aStartPos.X, (int)aStartPos.Y,
-                (int)textSize.X + 2 * sideBorders, letsHeight);
+                (int)textSize.X + 2 * sideBorders, barHeight);
             // The text is centred vertically and then pushed 2 pixels down. For example, a bar 30
             // high with text 20 high puts the text at Y+5+2 = Y+7.
             mULText = new Vector2((int)aStartPos.X + sideBorders,
-                (int)(aStartPos.Y + ((letsHeight - textSize.Y) / 2)) + 2);
+                (int)(aStartPos.Y + ((barHeight - textSize.Y) / 2)) + 2);
         }
         // ---------
         // PropagateItem
@@ -251,12 +251,12 @@ namespace MidaRo.BribeVan
                 textSize = new Vector2(5.0f, 10.0f);
             }
 
-            int letsHeight = aBarBox.Height;
+            int barHeight = aBarBox.Height;
             // This uses the same geometry as PropagateHeader. Only the log message differs.
             mRect = new Rectangle((int)aStartPos.X, (int)aStartPos.Y,
-                (int)textSize.X + 2 * sideBorders, letsHeight);
+                (int)textSize.X + 2 * sideBorders, barHeight);
             mULText = new Vector2((int)aStartPos.X + sideBorders,
-                (int)(aStartPos.Y + ((letsHeight - textSize.Y) / 2)) + 2);
+                (int)(aStartPos.Y + ((barHeight - textSize.Y) / 2)) + 2);
         }
         // ---------
         // Draw

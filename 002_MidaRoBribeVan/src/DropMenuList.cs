@@ -281,7 +281,7 @@ namespace MidaRo.BribeVan
             {
                  for (int i = 0; i < mTheList.Count; i++)
                  {
-                    DropMenuItem dmi = mTheList[i] as DropMenuItem;
+                    DropMenuItem dmi = mTheList[i];
                     if (dmi.Desc == aDropMenuDesc)
                     {
                         return i;
@@ -302,7 +302,7 @@ namespace MidaRo.BribeVan
             {
                 for (int i = 0; i < mTheList.Count; i++)
                 {
-                    DropMenuItem dmi = mTheList[i] as DropMenuItem;
+                    DropMenuItem dmi = mTheList[i];
                     if (dmi.Desc == aDropMenuDesc)
                     {
                         return dmi;
@@ -319,7 +319,7 @@ namespace MidaRo.BribeVan
         {
             for (int i = 0; i < mTheList.Count; i++)
             {
-                DropMenuItem dmi = mTheList[i] as DropMenuItem;
+                DropMenuItem dmi = mTheList[i];
                 // Only items with a non-empty Command are turned off. Items without a command keep
                 // their state.
                 if (dmi.Command.Length > 0) dmi.IsActive = false;
@@ -339,11 +339,7 @@ namespace MidaRo.BribeVan
             if (mFont != null) sFont = mFont.ToString();
 
             string sCount = "(null)";
-            if (mTheList != null)
-            {
-                int iCnt = mTheList.Count;
-                sCount = iCnt.ToString();
-            }
+            if (mTheList != null) sCount = mTheList.Count.ToString();
 
             string str = "DropMenuList Header='" + sHeader + "'\r\n";
             str += "Font=" + sFont + ", TextColor=" + mTextColor +
@@ -377,11 +373,7 @@ namespace MidaRo.BribeVan
             if (mFont != null) sFont = "(set)";
 
             string sCount = "(null)";
-            if (mTheList != null)
-            {
-                int iCnt = mTheList.Count;
-                sCount = iCnt.ToString();
-            }
+            if (mTheList != null) sCount = mTheList.Count.ToString();
 
             string sTextureBorder = "(null)";
             if (mBorderColor != null) sTextureBorder = "(" + mBorderColor.Width + "," + mBorderColor.Height + ")";
@@ -422,11 +414,7 @@ namespace MidaRo.BribeVan
             if (mFont != null) sFont = mFont.ToString();
 
             string sCount = "(null)";
-            if (mTheList != null)
-            {
-                int iCnt = mTheList.Count;
-                sCount = iCnt.ToString();
-            }
+            if (mTheList != null) sCount = mTheList.Count.ToString();
        
             logger.Log(lvl, indent + hdr + " DropMenuList: Header='" + sHeader + "'");
             logger.Log(lvl, indent + "  Font=" + sFont +", TextColor=" + mTextColor +
@@ -459,13 +447,10 @@ namespace MidaRo.BribeVan
                 xmlWriter.Formatting = Formatting.Indented;
                 xmlWriter.Indentation = 2;
                 xs.Serialize(xmlWriter, this);
-                // The base stream is the same MemoryStream the writer was given. ToArray returns
-                // the whole buffer whatever its position, so all of the serialized bytes are read.
-                memStream = (MemoryStream)xmlWriter.BaseStream;
-                // The UTF-8 decode converts the bytes, written with no byte-order mark, back into a
-                // string for the caller.
-                string Xml = UTF8ByteArrayToString(memStream.ToArray());
-                return Xml;
+                // ToArray returns the whole buffer whatever its position, so all of the serialized
+                // bytes are read. The UTF-8 decode converts the bytes, written with no byte-order
+                // mark, back into a string for the caller.
+                return UTF8ByteArrayToString(memStream.ToArray());
             }
             catch (Exception e)
             {
@@ -481,10 +466,7 @@ namespace MidaRo.BribeVan
         /// <returns>UTF8 encoded string version of characters.</returns>
         private static string UTF8ByteArrayToString(byte[] characters)
         {
-            UTF8Encoding encoding = new UTF8Encoding();
-            string str = encoding.GetString(characters);
-
-            return str;
+            return new UTF8Encoding().GetString(characters);
         }
 
         /// <summary>

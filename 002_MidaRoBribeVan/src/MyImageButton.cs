@@ -188,12 +188,8 @@ namespace MidaRo.BribeVan
                 xmlTextWriter.Formatting = System.Xml.Formatting.Indented;
                 xmlTextWriter.Indentation = 2;
                 xs.Serialize(xmlTextWriter, this);
-                // The BaseStream is the same MemoryStream passed in above. Reading it back gets
-                // the bytes written so far.
-                memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
                 // The writer emits no byte-order mark, so the string starts with the declaration.
-                String XmlizedString = UTF8ByteArrayToString(memoryStream.ToArray());
-                return XmlizedString;
+                return UTF8ByteArrayToString(memoryStream.ToArray());
             }
             catch (Exception e)
             {
@@ -210,10 +206,7 @@ namespace MidaRo.BribeVan
         //------
         private static String UTF8ByteArrayToString(Byte[] characters)
         {
-
-            UTF8Encoding encoding = new UTF8Encoding();
-            String constructedString = encoding.GetString(characters);
-            return (constructedString);
+            return new UTF8Encoding().GetString(characters);
         }
         //------------
         // FromXML - Method to create a button out of a serialized string

@@ -244,7 +244,7 @@ namespace MidaRo.BribeVan
                 int iCBX = aX + 5;
                 // The check box is centred vertically and sits 5 pixels in from the left edge. A
                 // 30 pixel row with a 16 pixel box places it 7 pixels down.
-                int iCBY = (int)(aY + (aHeight - mCheckBox.ImSprite.ScreenArea.Height) / 2);
+                int iCBY = aY + (aHeight - mCheckBox.ImSprite.ScreenArea.Height) / 2;
                 mCheckBox.MoveTo(iCBX, iCBY);
             }
 
@@ -269,7 +269,7 @@ namespace MidaRo.BribeVan
             }
             else
             {
-                iTX = (int)(mRect.X + 10);
+                iTX = mRect.X + 10;
             }
 
             // The text is centred vertically using the measured string height.
