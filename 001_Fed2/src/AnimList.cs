@@ -76,7 +76,7 @@ namespace Fed2
         /** Set-the-members constructor.
          * \param aTheList  The list of AnimItems to fill the list with.
          * \param aCurIdx   the current index into the list.
-         * \param aCurImpluse The animation impulse.
+         * \param aCurImpulse The animation impulse.
          */
         public AnimList( List<AnimItem> aTheList, int aCurIdx, int aCurImpulse ) { Set( aTheList, aCurIdx, aCurImpulse ); }
         /** Copy constructor.
@@ -96,7 +96,7 @@ namespace Fed2
         /** Set all the members of this object from a list of AnimItems.
          * \param aTheList      The list of AnimItems to fill the list with.
          * \param aCurIdx       the current index into the list.
-         * \param aCurImpluse   The animation impulse.
+         * \param aCurImpulse   The animation impulse.
          */
         public void Set( List<AnimItem> aTheList, int aCurIdx, int aCurImpulse )
         {
@@ -111,7 +111,7 @@ namespace Fed2
             mCurImpulse = aCurImpulse;
         }
         /** Set all the members of this object from another list object.
-         * \param from The object to take the values from.
+         * \param aFrom The object to take the values from.
          */
         public void Set( AnimList aFrom )
         {
@@ -401,8 +401,7 @@ namespace Fed2
                 using (StringWriter textWriter = new IdLibrary.Utf8StringWriter())
                 {
                     s.Serialize( textWriter, this );
-                    string textWriter_s = textWriter.ToString();
-                    return ( textWriter_s );
+                    return textWriter.ToString();
                 }
             }
             catch (Exception e)
@@ -440,10 +439,9 @@ namespace Fed2
             try
             {
                 // If ToXML or Write throws, the writer is disposed and the catch only returns false.
-                using StreamWriter mStreamWriter = new StreamWriter( fileName );
-                string XML = ToXML( );
-                mStreamWriter.Write( XML );
-                mStreamWriter.Close( );
+                using StreamWriter sw = new StreamWriter( fileName );
+                sw.Write( ToXML( ) );
+                sw.Close( );
             }
             catch (Exception e)
             {
@@ -457,9 +455,9 @@ namespace Fed2
         {
             try
             {
-                using StreamReader mStreamReader = new StreamReader( fileName );
-                string results = mStreamReader.ReadToEnd( );
-                mStreamReader.Close( );
+                using StreamReader sr = new StreamReader( fileName );
+                string results = sr.ReadToEnd( );
+                sr.Close( );
                 // An empty file makes FromXML return null, so Set throws and ReadFile returns
                 // false. On any failure the current contents are left as they were.
                 AnimList aList = FromXML( results );

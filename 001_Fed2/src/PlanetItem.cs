@@ -362,16 +362,15 @@ namespace Fed2
         {
             try
             {
-                // The reader is closed only on success. A failure in ReadToEnd leaves the handle
-                // open.
+                // The using declaration disposes the reader, also when ReadToEnd fails.
                 using StreamReader sr = new StreamReader(fileName);
                 string stXML = sr.ReadToEnd();
                 sr.Close();
                 // A file that parses but holds no PlanetItem element, or an empty file, leads to
                 // Set(null) and a false return. On failure this object is left unchanged, since
                 // Set copies all fields only after parsing succeeds.
-                PlanetItem trade = FromXML(stXML);
-                this.Set(trade);
+                PlanetItem planet = FromXML(stXML);
+                this.Set(planet);
             }
             catch (Exception ex)
             {
@@ -712,8 +711,7 @@ namespace Fed2
                     SetPlanetBasePos(aCnt, idx, planetTx.Width, planetTx.Height, out x, out y);
                 }
             }
-            Rectangle r = new Rectangle(x, y, planetTx.Width, planetTx.Height);
-            return r;
+            return new Rectangle(x, y, planetTx.Width, planetTx.Height);
         }
 
         private string PlanetNearness(bool aIsCurrent)
@@ -736,16 +734,16 @@ namespace Fed2
         {
             x = 0;
             y = 0;
-            int adjYForPlayer = 100;
+            int adjXForPlayer = 100;
             Point usePt = Point.Zero;
             int unitWidth, unitHeight;
 
             // unitWidth and unitHeight are computed but never used. Placement comes only from the
             // fixed percentages below.
             if (aCnt > 8)
-                unitWidth = (ScreenDimensions.mClientWidth - adjYForPlayer) / 6;
+                unitWidth = (ScreenDimensions.mClientWidth - adjXForPlayer) / 6;
             else
-                unitWidth = (ScreenDimensions.mClientWidth - adjYForPlayer) / 5;
+                unitWidth = (ScreenDimensions.mClientWidth - adjXForPlayer) / 5;
 
             int adjForScore = 100;
             unitHeight = (ScreenDimensions.mClientHeight - adjForScore) / 4;
@@ -798,11 +796,11 @@ namespace Fed2
 
         public int GetOwningAllianceNum()
         {
-            Alliance teston = Utility.mAllList.GetAllianceFromSide(mOwner);
+            Alliance alliance = Utility.mAllList.GetAllianceFromSide(mOwner);
             // -1 means the owner has no alliance, for example an INVALID owner from Reset.
-            if (teston == null)
+            if (alliance == null)
                 return -1;
-            return teston.AllNum;
+            return alliance.AllNum;
         }
 
         public void DropCivLevel()

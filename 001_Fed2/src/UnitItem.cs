@@ -259,10 +259,10 @@ namespace Fed2
 			try
 			{
 				XmlSerializer xml = new XmlSerializer( typeof( UnitItem ) );
-				using ( StringWriter acc = new IdLibrary.Utf8StringWriter() )
+				using ( StringWriter sw = new IdLibrary.Utf8StringWriter() )
 				{
-					xml.Serialize( acc, this );
-					return acc.ToString();
+					xml.Serialize( sw, this );
+					return sw.ToString();
 				}
 			}
 			catch ( Exception aEx )
@@ -277,7 +277,7 @@ namespace Fed2
 		//	slightly different... cannot load into our object
 		public UnitItem FromXML( string xml )
 		{
-			UnitItem acc = null;
+			UnitItem unit = null;
 			if ( xml != null && xml.Length > 0 )
 			{
 				try
@@ -290,7 +290,7 @@ namespace Fed2
 					settings.XmlResolver = null;
 					using ( XmlReader reader = XmlReader.Create( new StringReader( xml ), settings ) )
 					{
-						acc = ( UnitItem )xs.Deserialize( reader );
+						unit = ( UnitItem )xs.Deserialize( reader );
 					}
 				}
 				catch ( Exception aEx )
@@ -299,16 +299,16 @@ namespace Fed2
 					throw new Exception( "FromXML", aEx );
 				}
 			}
-			return acc;
+			return unit;
 		}
 
 		//============================================================================
-		public bool WriteFile( string fileHumanName )
+		public bool WriteFile( string fileName )
 		{
 			try
 			{
 				// On an exception, the writer is disposed and the catch returns false.
-				using StreamWriter sw = new StreamWriter( fileHumanName );
+				using StreamWriter sw = new StreamWriter( fileName );
 				sw.Write( ToXML( ) );
 				sw.Close( );
 			}
@@ -321,18 +321,18 @@ namespace Fed2
 		}
 
 		//============================================================================
-		public bool ReadFile( string fileHumanName )
+		public bool ReadFile( string fileName )
 		{
 			try
 			{
-				using StreamReader sr = new StreamReader( fileHumanName );
+				using StreamReader sr = new StreamReader( fileName );
 				string xml = sr.ReadToEnd();
 				sr.Close();
 
-				UnitItem acc = FromXML( xml );
+				UnitItem unit = FromXML( xml );
 				// A null result from an empty file reaches Set, and the catch below turns that
 				// failure into false.
-				Set( acc );
+				Set( unit );
 			}
 			catch ( Exception Ex )
 			{
@@ -556,8 +556,7 @@ namespace Fed2
 					, ( int )( mScreenArea.Width * .60 )
 					, ( int )( mScreenArea.Height * .60 )
 					);
-			bool rtn = aRect.Contains( aX, aY );
-			return rtn;
+			return aRect.Contains( aX, aY );
 		}
 
 		//============================================================================
@@ -719,17 +718,16 @@ namespace Fed2
 			// mDistanceOut, which later Draw calls use.
 			mDistanceOut = "near";
 			string anImageName = GetShipImageName( );
-			Texture2D acc = Utility.mTextureList.GetTexture2D( anImageName );
+			Texture2D shipTx = Utility.mTextureList.GetTexture2D( anImageName );
 			// An empty rectangle is returned when the image name has no texture, including the
 			// "error" name used for an unknown owner.
-			if ( acc == null ) return new Rectangle();
+			if ( shipTx == null ) return new Rectangle();
 
 			int aX = 0;
 			int aY = 0;
-			SetFedShipBasePos( idx, acc.Width, acc.Height, out aX, out aY );
+			SetFedShipBasePos( idx, shipTx.Width, shipTx.Height, out aX, out aY );
 
-			Rectangle rtn = new Rectangle( aX, aY, acc.Width, acc.Height );
-			return rtn;
+			return new Rectangle( aX, aY, shipTx.Width, shipTx.Height );
 		}
 
 		//============================================================================
@@ -740,15 +738,14 @@ namespace Fed2
 			if ( Utility.mWorkingValues.IsBattlePhase() ) mDistanceOut = "near";
 			else mDistanceOut = "mid";
 			string anImageName = GetShipImageName( );
-			Texture2D acc = Utility.mTextureList.GetTexture2D( anImageName );
-			if ( acc == null ) return new Rectangle();
+			Texture2D shipTx = Utility.mTextureList.GetTexture2D( anImageName );
+			if ( shipTx == null ) return new Rectangle();
 
 			int aX = 0;
 			int aY = 0;
-			SetKlgShipBasePos( idx, acc.Width, acc.Height, out aX, out aY );
+			SetKlgShipBasePos( idx, shipTx.Width, shipTx.Height, out aX, out aY );
 
-			Rectangle rtn = new Rectangle( aX, aY, acc.Width, acc.Height );
-			return rtn;
+			return new Rectangle( aX, aY, shipTx.Width, shipTx.Height );
 		}
 
 		//============================================================================
@@ -860,8 +857,7 @@ namespace Fed2
 			}
 
 			// Example: "FED", MEDIUM, DAMAGED gives "FEDMystrip".
-			string stripName = aBase + strSz + strState + "strip";
-			return stripName;
+			return aBase + strSz + strState + "strip";
 		}
 
 		//============================================================================
@@ -1019,15 +1015,13 @@ namespace Fed2
 		{
 			//	A single owner can be part of multiple alliances
 			//	In this version, just search 'em until you hit the first 'Allies' entry
-			Alliance rtn = Utility.mAllList.GetAllianceFromSide( mOwner );
-			return rtn;
+			return Utility.mAllList.GetAllianceFromSide( mOwner );
 		}
 
 		//============================================================================
 		public int GetOwningAllianceNum()
 		{
-			int rtn = Utility.mAllList.GetAllianceNumFromSide( mOwner );
-			return rtn;
+			return Utility.mAllList.GetAllianceNumFromSide( mOwner );
 		}
 
 		//============================================================================
@@ -1057,7 +1051,7 @@ namespace Fed2
 		}
 
 		//============================================================================
-		private int ShieldAdjust( int mMaxSh, GeneralState generalState )
+		private int ShieldAdjust( int aMaxSh, GeneralState generalState )
 		{
 			//	M & N scenario stats: RechargePercent: 100/100 Default
 			int myFedRechargePercent = 100;
@@ -1087,14 +1081,14 @@ namespace Fed2
 			// 10.
 			if ( myFedRechargePercent < adjPercent )
 			{
-				// The percent becomes a 0 to 1 fraction, so mMaxSh is scaled down and never up.
-				fullRechargePercent = ( ( double )myFedRechargePercent / ( double )100 );
+				// The percent becomes a 0 to 1 fraction, so aMaxSh is scaled down and never up.
+				fullRechargePercent = ( ( double )myFedRechargePercent / 100 );
 			}
 			else
 			{
-				fullRechargePercent = ( ( double )adjPercent / ( double )100 );
+				fullRechargePercent = ( ( double )adjPercent / 100 );
 			}
-			int newCurSh = ( int )( mMaxSh * fullRechargePercent );
+			int newCurSh = ( int )( aMaxSh * fullRechargePercent );
 			// Every unit with maxSh of 1 or more gets back at least 1 shield point. Example: maxSh
 			// 5 at 10% gives 0, which is raised to 1.
 			if ( newCurSh < 1 ) newCurSh = 1;
