@@ -32,7 +32,7 @@ namespace Fed2
       private string mName;         // "Fed" or "Klg"
       private string mDisplayName;  // Same as AllName but possibly in a nicer format
 
-      private int mAllNum;	// Which number this alliance is: Fed=0, Klg=1
+      private int mAllNum;	// Which number this alliance is: Fed=FED_ID, Klg=KLG_ID
       private int mKills;	//  how many of the SHIPS here got destroyed
       private int mScore;	// score that this player has = 2 * number of planets + ships
 

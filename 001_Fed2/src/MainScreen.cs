@@ -160,7 +160,7 @@ namespace Fed2
       if (Utility.mWorkingValues.IsBattlePhase() == true)
       {
         humanCount = Utility.mUnits.CountHumanShips(pl.IdValue, false, UnitItem.Mobility.BOTH);
-        enemyCount = Utility.mUnits.CountShips(2, pl.IdValue, false, UnitItem.Mobility.BOTH);   //enemy alliance
+        enemyCount = Utility.mUnits.CountShips(Alliance.KLG_ID, pl.IdValue, false, UnitItem.Mobility.BOTH);   //enemy alliance
         // Retreat is offered only while both sides have ships here, no ship animation is running,
         // and the battle has not already been decided.
         if (humanCount > 0 && enemyCount > 0 && mAnimList.GetCount() < 1 &&
@@ -182,7 +182,7 @@ namespace Fed2
         allianceNum = Utility.mAllList.GetAllianceNumFromSide(pl.OwnerValue);
         // Repair is offered only outside battle, at a planet whose owner is in alliance 1, with at
         // least one mobile human ship present.
-        if (humanCount > 0 && allianceNum == 1)
+        if (humanCount > 0 && allianceNum == Alliance.FED_ID)
         {
           mRepairButton.MoveTo(ScreenDimensions.mClientWidth - mRepairButton.ScreenAreaValue.Width - (2 * mEndTurnButton.ScreenAreaValue.Width) - 20,
              ScreenDimensions.mClientHeight - mEndTurnButton.ScreenAreaValue.Height - 20);
@@ -260,7 +260,7 @@ namespace Fed2
         if (ui.ToIdValue == pid && ui.TfSpotValue == true)
         {
           ui.NameValue = "sh" + ui.HumanNameValue;
-          if (ui.GetOwningAllianceNum() == 1)
+          if (ui.GetOwningAllianceNum() == Alliance.FED_ID)
           {
             ui.ScreenAreaValue = ui.FedShipAreaByIndex(Y);
             Y++;
@@ -547,12 +547,12 @@ namespace Fed2
         if (endOfBattle == RoundList.BattleResult.KLG_RETREAT)      //KLINGON retreats
         {
           // The 2 is the alliance number (Klingon), not a side colour.
-          endOfBattle = mRounds.RetreatSide(2, mAnimList);           //klingon alliance
+          endOfBattle = mRounds.RetreatSide(Alliance.KLG_ID, mAnimList);           //klingon alliance
         }//end if need to retreat
 
         if (endOfBattle == RoundList.BattleResult.FED_RETREAT)      //FEDERATION retreats
         {
-          endOfBattle = mRounds.RetreatSide(1, mAnimList);           //federation alliance
+          endOfBattle = mRounds.RetreatSide(Alliance.FED_ID, mAnimList);           //federation alliance
         }//end if need to retreat
 
         if (endOfBattle != RoundList.BattleResult.STILL_GOING)      //battle over, ref 676k
@@ -610,8 +610,8 @@ namespace Fed2
 
       PlanetItem dPl = Utility.mPlanets.GetCurrentItem();
 
-      // Both fed and klg are filled from GetPower(2), the alliance-2 power; only the message text
-      // differs.
+      // Both fed and klg are filled from GetPower(KLG_ID), the alliance-2 power; only the message
+      // text differs.
       Int32 fed = 0;              //klingon power shown when klingons retreat
       Int32 klg = 0;              //klingon power shown when federation retreats
 
@@ -632,7 +632,7 @@ namespace Fed2
           titleColor = Color.White;
           logger.Info("EndBattle: fed vic " + line1);
           // A planet flash is created only when control changes hands.
-          if (dPl.GetOwningAllianceNum() != 1)
+          if (dPl.GetOwningAllianceNum() != Alliance.FED_ID)
           {
             //change planet to white flame
             mAnimList.CreatePlanetFlash(dPl, Player.SideColor.WHITE);
@@ -641,12 +641,12 @@ namespace Fed2
 
         case RoundList.BattleResult.KLG_RETREAT:
           Utility.mFedTacVicSound.Play();         //we won, they retreat
-          fed = mRounds.GetPower(2);
+          fed = mRounds.GetPower(Alliance.KLG_ID);
           line1 = "Klingons retreat (" + UnitList.ShipToAlliancePower(fed) + ")";
           line2 = "Federation Victory";
           logger.Info("EndBattle: ret " + line1 + "," + line2);
           titleColor = Color.White;
-          if (dPl.GetOwningAllianceNum() != 1)
+          if (dPl.GetOwningAllianceNum() != Alliance.FED_ID)
           {
             //change planet to white flame
             mAnimList.CreatePlanetFlash(dPl, Player.SideColor.WHITE);
@@ -655,12 +655,12 @@ namespace Fed2
 
         case RoundList.BattleResult.FED_RETREAT:
           Utility.mSadSound.Play();               //we retreat, they won
-          klg = mRounds.GetPower(2);
+          klg = mRounds.GetPower(Alliance.KLG_ID);
           line1 = "Federation retreats (" + UnitList.ShipToAlliancePower(klg) + ")";
           line2 = "Klingon Victory";
           logger.Info("EndBattle: ret " + line1 + "," + line2);
           titleColor = Color.Red;
-          if (dPl.GetOwningAllianceNum() != 2)
+          if (dPl.GetOwningAllianceNum() != Alliance.KLG_ID)
           {
             //change planet to red flame
             mAnimList.CreatePlanetFlash(dPl, Player.SideColor.RED);
@@ -671,7 +671,7 @@ namespace Fed2
           Utility.mSadSound.Play();
           line1 = "Klingon Victory";
           titleColor = Color.Red;
-          if (dPl.GetOwningAllianceNum() != 2)
+          if (dPl.GetOwningAllianceNum() != Alliance.KLG_ID)
           {
             //change planet to red flame
             mAnimList.CreatePlanetFlash(dPl, Player.SideColor.RED);
@@ -875,8 +875,8 @@ namespace Fed2
 
       for (Int32 i = 0; i < Utility.mPlanets.GetCount(); i++)
       {
-        Int32 klgPower = Utility.mUnits.GetPower(Utility.mPlanets.GetItem(i), 2, false);
-        Int32 fedPower = Utility.mUnits.GetPower(Utility.mPlanets.GetItem(i), 1, false); ;
+        Int32 klgPower = Utility.mUnits.GetPower(Utility.mPlanets.GetItem(i), Alliance.KLG_ID, false);
+        Int32 fedPower = Utility.mUnits.GetPower(Utility.mPlanets.GetItem(i), Alliance.FED_ID, false); ;
 
         Int32 power = klgPower + fedPower;
 
@@ -997,12 +997,12 @@ namespace Fed2
       Boolean retValue = false;
 
       //Number of Federation, Klingon controlled planets
-      Int32 humanPlanets = Utility.mPlanets.OwnedByAlliance(1, true);
-      Int32 enemyPlanets = Utility.mPlanets.OwnedByAlliance(2, false);
+      Int32 humanPlanets = Utility.mPlanets.OwnedByAlliance(Alliance.FED_ID, true);
+      Int32 enemyPlanets = Utility.mPlanets.OwnedByAlliance(Alliance.KLG_ID, false);
 
       //Number of Ship Counts
-      Int32 humanCount = Utility.mUnits.CountAllShips(1, UnitItem.Mobility.MOBILE);
-      Int32 enemyCount = Utility.mUnits.CountAllShips(2, UnitItem.Mobility.MOBILE);
+      Int32 humanCount = Utility.mUnits.CountAllShips(Alliance.FED_ID, UnitItem.Mobility.MOBILE);
+      Int32 enemyCount = Utility.mUnits.CountAllShips(Alliance.KLG_ID, UnitItem.Mobility.MOBILE);
 
       //Game Cycle
       Int32 curCycle = Utility.mWorkingValues.CurrentTurn;          //ref 681h
@@ -1223,7 +1223,7 @@ namespace Fed2
         // in the message.
         if (pl.ProduceSatellite() > 0)                //returns size, 0 means couldnt
         {
-          if (Utility.mAllList.GetAllianceNumFromSide((pl.OwnerValue)) == 1)
+          if (Utility.mAllList.GetAllianceNumFromSide((pl.OwnerValue)) == Alliance.FED_ID)
           {
             humanCount++;
           }//end
@@ -1390,7 +1390,7 @@ namespace Fed2
         String shS = "";
 
         //if this is an enemy - we only know what we see
-        if (ui.GetOwningAllianceNum() != 1)
+        if (ui.GetOwningAllianceNum() != Alliance.FED_ID)
         {
           SetRelativeHelpValues(ui, out fireS, out hpS, out shS);
         }//end if not us

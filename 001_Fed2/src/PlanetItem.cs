@@ -483,8 +483,8 @@ namespace Fed2
             // until this method or SetAlliancePower runs, and until then DrawPower draws empty
             // boxes.
             mPowerboxSize = new Vector2(patternSize.X + 10, patternSize.Y + 10);
-            mFedPower = roundList.GetAlliancePower(this, 1);
-            mKlgPower = roundList.GetAlliancePower(this, 2);
+            mFedPower = roundList.GetAlliancePower(this, Alliance.FED_ID);
+            mKlgPower = roundList.GetAlliancePower(this, Alliance.KLG_ID);
         }
 
         /// <summary>
@@ -499,8 +499,8 @@ namespace Fed2
 
             // Side ids are 1 for Fed and 2 for Klingon. This matches DrawPower and the two
             // DrawPower calls in Draw.
-            mFedPower = Utility.mUnits.GetAlliancePower(this, 1, true);
-            mKlgPower = Utility.mUnits.GetAlliancePower(this, 2, false);
+            mFedPower = Utility.mUnits.GetAlliancePower(this, Alliance.FED_ID, true);
+            mKlgPower = Utility.mUnits.GetAlliancePower(this, Alliance.KLG_ID, false);
         }
 
         public override string GetDerivedType()
@@ -587,7 +587,7 @@ namespace Fed2
             int myallianceNum = Utility.mAllList.GetAllianceNumFromSide(mOwner);
             // The "reduce" overlay shows only while alliance 1 owns the planet, it is inhabited,
             // and a conquest is in progress. It blinks through mCurOpaqueness.
-            if (mIsBeingConquered && (myallianceNum == 1) && (mSz != ColonySize.NONE))
+            if (mIsBeingConquered && (myallianceNum == Alliance.FED_ID) && (mSz != ColonySize.NONE))
             {
                 texName = "reduce" + mDistanceOut;
                 Utility.DrawOpaqueTexture(aSpriteBatch, mScreenArea, texName, mCurOpaqueness);
@@ -595,9 +595,9 @@ namespace Fed2
 
             // Draw power for current planet
             Vector2 upperLeft = OffCenterline(-2, true);  
-            DrawPower(aSpriteBatch, 2, upperLeft);
+            DrawPower(aSpriteBatch, Alliance.KLG_ID, upperLeft);
             upperLeft = OffCenterline(2, true);  
-            DrawPower(aSpriteBatch, 1, upperLeft);
+            DrawPower(aSpriteBatch, Alliance.FED_ID, upperLeft);
         }
 
         private Vector2 OffCenterline(int aYAdj, bool aIsCurrentPlanet)
@@ -631,14 +631,14 @@ namespace Fed2
             aSpriteBatch.Draw(Utility.blackTx, r, r, Color.White);
 
             Texture2D useTx = Utility.ltgrayTx;
-            if (aSideId == 2)
+            if (aSideId == Alliance.KLG_ID)
             {
                 // Red marks Klingon power on a planet that alliance 2 does not own. When the owner
                 // is in alliance 2, or power is 0 or less, the box stays light gray.
-                if ((allianceNum != 2) && (mKlgPower > 0))
+                if ((allianceNum != Alliance.KLG_ID) && (mKlgPower > 0))
                     useTx = Utility.redTx;
             }
-            else if (aSideId == 1)
+            else if (aSideId == Alliance.FED_ID)
             {
                 // White is used only when Fed power is positive and below half of Klingon power,
                 // with integer division. For example, Klg 9 gives a threshold of 4, so Fed 1 to 3
@@ -653,7 +653,7 @@ namespace Fed2
             SpriteFont useFont = Utility.GetConsolasBoldFont(POWER_RELATIVE_FONT);
             Vector2 size;
             string powStr;
-            if (aSideId == 1)
+            if (aSideId == Alliance.FED_ID)
                 powStr = mFedPower.ToString();
             else
                 powStr = mKlgPower.ToString();
@@ -878,7 +878,7 @@ namespace Fed2
         {
             // Alliance 1 is hard-coded. The result is clamped to 0 because an overfull planet
             // would otherwise give a negative count.
-            int numShips = Utility.mUnits.CountShips(1, mId, false,
+            int numShips = Utility.mUnits.CountShips(Alliance.FED_ID, mId, false,
                 UnitItem.Mobility.BOTH);
 
             int slots = MAX_SHIPS_AT_PLANET - numShips;
@@ -935,7 +935,7 @@ namespace Fed2
             // Only in a scenario whose title contains "Mercy" does alliance 1 get a YELLOW
             // satellite built with different constructor values. Every other case builds a
             // satellite for mOwner. curScen must be non-null here or this line throws.
-            if (curScen.ScenParmValue.Title.Contains("Mercy") && Utility.mAllList.GetAllianceNumFromSide(mOwner) == 1)
+            if (curScen.ScenParmValue.Title.Contains("Mercy") && Utility.mAllList.GetAllianceNumFromSide(mOwner) == Alliance.FED_ID)
                 asat = new UnitItem(newId, name, UnitItem.ShipSize.SATELLITE,
                 Player.SideColor.YELLOW, "", 2, 18, 18, 0, 0, mId, 0, true, false, false,
                     100, -5);

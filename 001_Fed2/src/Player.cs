@@ -440,7 +440,7 @@ namespace Fed2
             Utility.mUnits.MoveSideOutOfWay(SideColor.YELLOW);
 
             // Up to ten passes are made; the method returns early once no planet reports
-            // OverFull(1), and after the tenth pass it returns regardless, leaving any over-full
+            // OverFull(FED_ID), and after the tenth pass it returns regardless, leaving any over-full
             // planet as it is.
             for (int loopGuard = 0; loopGuard < 10; loopGuard++)
             {
@@ -469,7 +469,7 @@ namespace Fed2
 
                 foreach (PlanetItem item in Utility.mPlanets)
                 {
-                    if (item.OverFull(1))
+                    if (item.OverFull(Alliance.FED_ID))
                     {
                         noneBelow = false;
                         break;
@@ -488,8 +488,8 @@ namespace Fed2
             // have to move any conflicting ships first
             Utility.mUnits.MoveSideOutOfWay(SideColor.RED);
 
-            // Same pass limit as MoveHalkans, but the early exit tests OverFull(2) instead of
-            // OverFull(1).
+            // Same pass limit as MoveHalkans, but the early exit tests OverFull(KLG_ID) instead of
+            // OverFull(FED_ID).
             for (int loopGuard = 0; loopGuard < 10; loopGuard++)
             {
                 bool noneBelow = true;
@@ -516,7 +516,7 @@ namespace Fed2
                 
                 foreach( PlanetItem item in Utility.mPlanets)
                 {
-                    if (item.OverFull(2))
+                    if (item.OverFull(Alliance.KLG_ID))
                     {
                         noneBelow = false;
                         break;

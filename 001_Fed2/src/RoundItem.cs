@@ -513,7 +513,7 @@ namespace Fed2
             {
                 Alliance allref = Utility.mAllList.GetAllianceFromSide(mShip.OwnerValue);
                 // Alliance number 1 plays FEDPH, every other alliance plays KLGPH.
-                if (allref.AllNum == 1)     // if Federation
+                if (allref.AllNum == Alliance.FED_ID)     // if Federation
                     aRoundL.RoundSound(RoundItem.SoundType.FEDPH);
                 else
                     aRoundL.RoundSound(RoundItem.SoundType.KLGPH);

@@ -787,7 +787,7 @@ namespace Fed2
                     // The beam starts at the center of the shooter's screen rectangle. Integer
                     // division rounds down, so for example X=100 and Width=51 give 125.
                     mVertices[curIdx].Position = new Vector3(item.ScreenAreaValue.X + item.ScreenAreaValue.Width / 2, item.ScreenAreaValue.Y + item.ScreenAreaValue.Height / 2, 0);
-                    if (item.GetOwningAllianceNum() == 1)
+                    if (item.GetOwningAllianceNum() == Alliance.FED_ID)
                     {
                         mVertices[curIdx].Color = Color.LightBlue;
                     }
@@ -802,7 +802,7 @@ namespace Fed2
                     mVertices[curIdx + 1].Position = new Vector3(ptarget.ScreenAreaValue.X
                         + ptarget.ScreenAreaValue.Width / 2,
                         ptarget.ScreenAreaValue.Y + ptarget.ScreenAreaValue.Height / 2, 0);
-                    if (item.GetOwningAllianceNum() == 1)
+                    if (item.GetOwningAllianceNum() == Alliance.FED_ID)
                     {
                         mVertices[curIdx + 1].Color = Color.Blue;
                     }
@@ -1081,11 +1081,11 @@ namespace Fed2
                     {
                         stillFight = true; // We can't really retreat, so just fight.
                     }
-                    else if (aAllNum == 2)
+                    else if (aAllNum == Alliance.KLG_ID)
                     { // this is the KLP ship, we need to buzz off
                         aAnimList.CreateKlgRetreat(ship);
                     }
-                    else if (aAllNum == 1)
+                    else if (aAllNum == Alliance.FED_ID)
                     { // this is the FED ship
                         aAnimList.CreateFedRetreat(ship);
                     }
@@ -1105,7 +1105,7 @@ namespace Fed2
             }
             // Any alliance number other than 1 yields KLG_RETREAT, including alliances handled by
             // the drop-out branch above.
-            if (aAllNum == 1)
+            if (aAllNum == Alliance.FED_ID)
             {
                 return RoundList.BattleResult.FED_RETREAT;
             }
@@ -1140,8 +1140,8 @@ namespace Fed2
         /// <returns>The result from BattleResult.</returns>
         public BattleResult EndOfBattleReached()
         {
-            int fedPower = GetPower(1);
-            int klgPower = GetPower(2);
+            int fedPower = GetPower(Alliance.FED_ID);
+            int klgPower = GetPower(Alliance.KLG_ID);
             // This both-sides-empty check has to come before the single-side checks below. If it
             // came after, a mutual wipe-out would always be reported as a Klingon victory instead
             // of going to the planet's owner.
@@ -1155,11 +1155,11 @@ namespace Fed2
                 { // this shouldn't happen, is possible
                     return BattleResult.NO_VICTOR;
                 }
-                if (planetalli.AllNum == 1)
+                if (planetalli.AllNum == Alliance.FED_ID)
                 {
                     return BattleResult.FED_VIC;
                 }
-                if (planetalli.AllNum == 2)
+                if (planetalli.AllNum == Alliance.KLG_ID)
                 {
                     return BattleResult.KLG_VIC;
                 }

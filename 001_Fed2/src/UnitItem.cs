@@ -1057,7 +1057,7 @@ namespace Fed2
 			int myFedRechargePercent = 100;
 			// Only alliance number 1 reads the scenario recharge value; all other alliances use
 			// 100, so only the hull state limits them.
-			if ( GetOwningAllianceNum() == 1 )
+			if ( GetOwningAllianceNum() == Alliance.FED_ID )
 			{
 				ScenarioItem scen = Utility.mScenarioList.GetCurScenario();
 				myFedRechargePercent = scen.ScenParmValue.FedRechargeValue;

@@ -1087,7 +1087,7 @@ namespace Fed2
             {
                 // Only alliance 2 ships are reset; every other ship keeps whatever TfSpot value it
                 // had.
-                if (ui.GetOwningAllianceNum() == 2)
+                if (ui.GetOwningAllianceNum() == Alliance.KLG_ID)
                 {
                     ui.TfSpotValue = false;
                 }
@@ -1125,8 +1125,8 @@ namespace Fed2
             {
                 // TF numbers are per side, so this takes the first alliance 2 ship in list order
                 // that carries this number.
-                UnitItem ui = mTheList.Find(u => u.TfNumValue == tfNum && u.GetOwningAllianceNum() == 2);
-                if ((ui != null) && (ui.GetOwningAllianceNum() == 2))
+                UnitItem ui = mTheList.Find(u => u.TfNumValue == tfNum && u.GetOwningAllianceNum() == Alliance.KLG_ID);
+                if ((ui != null) && (ui.GetOwningAllianceNum() == Alliance.KLG_ID))
                 {
                     // ui is the first klingon ship in a TF with this tfNum, so check out the planet
                     PlanetItem pi = Utility.mPlanets.GetId(ui.ToIdValue);
@@ -1136,7 +1136,7 @@ namespace Fed2
                         int chance = spot;
                         // The chance drops to spotAway at any planet whose owning alliance is not
                         // 1.
-                        if (pi.GetOwningAllianceNum() != 1)
+                        if (pi.GetOwningAllianceNum() != Alliance.FED_ID)
                         {
                             chance = spotAway;
                         }
@@ -1149,7 +1149,7 @@ namespace Fed2
                             {
                                 // Hiding applies to every alliance 2 ship with this TF number.
                                 // Immobile ones are the exception and stay spotted.
-                                if ((ui2.TfNumValue == tfNum) && (ui2.GetOwningAllianceNum() == 2) && (ui2.MobilityType() != UnitItem.Mobility.IMMOBILE))
+                                if ((ui2.TfNumValue == tfNum) && (ui2.GetOwningAllianceNum() == Alliance.KLG_ID) && (ui2.MobilityType() != UnitItem.Mobility.IMMOBILE))
                                 {
                                     ui2.TfSpotValue = false;
                                 }
