@@ -147,9 +147,9 @@ namespace Fed2
 
         public void LoadMenuBar()
         {
-            SpriteFont mFont3 = Utility.GetConsolasBoldFont(1);
-            Color barblue = Color.Black;
-            Utility.mMenuBar = new DropMenuBar(Utility.blackTx, Utility.whiteTx, mFont3, barblue, ScreenDimensions.mClientWidth);
+            SpriteFont menuFont = Utility.GetConsolasBoldFont(1);
+            Color barColor = Color.Black;
+            Utility.mMenuBar = new DropMenuBar(Utility.blackTx, Utility.whiteTx, menuFont, barColor, ScreenDimensions.mClientWidth);
 
 
             DropMenuItem miFile = new DropMenuItem("File", "", true);
@@ -212,7 +212,6 @@ namespace Fed2
             InitFonts();
 
             Utility.mScenarioList = new ScenarioList();
-            ScenarioItem si = new ScenarioItem();
 
             Utility.mIntroScreen = new IntroScreen();
             Utility.mInstrucScreen = new InstrucScreen();
@@ -633,10 +632,10 @@ namespace Fed2
         private void AddShipImage(string origImageName, string aNear, int aNearDim, string aMid, int aMidDim, Texture2D defaultTx)
         {
             Texture2D scaledTx;
-            Texture2D dockb_tx = Utility.mTextureList.GetTexture2D(origImageName);
+            Texture2D origTx = Utility.mTextureList.GetTexture2D(origImageName);
             if (aNear != null)
             {
-                scaledTx = CreateScaledTexture(base.GraphicsDevice, dockb_tx, aNearDim, aNearDim);
+                scaledTx = CreateScaledTexture(base.GraphicsDevice, origTx, aNearDim, aNearDim);
                 // The added name is the original name plus the suffix, for example "fedsnear", and
                 // screens look textures up by these names.
                 Utility.mTextureList.AddItem(new TextureItem(scaledTx, origImageName + aNear, defaultTx));
@@ -644,7 +643,7 @@ namespace Fed2
 
             if (aMid != null)
             {
-                scaledTx = CreateScaledTexture(base.GraphicsDevice, dockb_tx, aMidDim, aMidDim);
+                scaledTx = CreateScaledTexture(base.GraphicsDevice, origTx, aMidDim, aMidDim);
                 Utility.mTextureList.AddItem(new TextureItem(scaledTx, origImageName + aMid, defaultTx));
             }
 
@@ -701,14 +700,14 @@ namespace Fed2
                  string aFar, int aFarDim, Texture2D defaultTx)
         {
             Texture2D scaledTx;
-            Texture2D shieldr_tx = Utility.mTextureList.GetTexture2D(origImageName);
-            scaledTx = CreateScaledTexture(base.GraphicsDevice, shieldr_tx, aNearDim, aNearDim);
+            Texture2D origTx = Utility.mTextureList.GetTexture2D(origImageName);
+            scaledTx = CreateScaledTexture(base.GraphicsDevice, origTx, aNearDim, aNearDim);
             Utility.mTextureList.AddItem(new TextureItem(scaledTx, origImageName + aNear, defaultTx));
-            scaledTx = CreateScaledTexture(base.GraphicsDevice, shieldr_tx, aMidDim, aMidDim);
+            scaledTx = CreateScaledTexture(base.GraphicsDevice, origTx, aMidDim, aMidDim);
             Utility.mTextureList.AddItem(new TextureItem(scaledTx, origImageName + aMid, defaultTx));
             if (aFar != null)
             {
-                scaledTx = CreateScaledTexture(base.GraphicsDevice, shieldr_tx, aFarDim, aFarDim);
+                scaledTx = CreateScaledTexture(base.GraphicsDevice, origTx, aFarDim, aFarDim);
                 Utility.mTextureList.AddItem(new TextureItem(scaledTx, origImageName + aFar, defaultTx));
             }
         }
@@ -725,9 +724,7 @@ namespace Fed2
                 using (MemoryStream memory = new MemoryStream())
                 {
                     aTexture.SaveAsPng(memory, aNewWidth, aNewHeight);
-                    Texture2D texture = Texture2D.FromStream(graphicsDevice, memory);
-                    //OK! Resized!
-                    return texture;
+                    return Texture2D.FromStream(graphicsDevice, memory);
                 }
             }
             catch (Exception ex)

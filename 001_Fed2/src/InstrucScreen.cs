@@ -23,10 +23,8 @@ namespace Fed2
 		public InstrucScreen()
 			: base()
 		{
-			SpriteFont smallbold = Utility.GetArialBoldFont(6);
-			Vector2 stringsize = smallbold.MeasureString(TITLE);
-			int x = (int)((ScreenDimensions.mClientWidth - stringsize.X) / 2.0);
-			Title t = new Title(smallbold, ScreenDimensions.mClientWidth, 100, TITLE, Color.Red);
+			SpriteFont titleFont = Utility.GetArialBoldFont(6);
+			Title t = new Title(titleFont, ScreenDimensions.mClientWidth, 100, TITLE, Color.Red);
 			this.LoadUnder(t, Utility.mTextureList.GetTexture2D("background"));
 		}
 
@@ -155,10 +153,8 @@ namespace Fed2
 				// sky-blue title at height 50 instead of at a stacked position.
 				if (pi.Down == -6 || pi.Over == -6)
 				{
-					SpriteFont smallbold = Utility.GetArialBoldFont(6);
-					Vector2 stringsize = smallbold.MeasureString(pi.Text);
-					int titlex = (int)((ScreenDimensions.mClientWidth - stringsize.X) / 2.0);
-					mTitle.LoadSingleTitle(smallbold, ScreenDimensions.mClientWidth, 50, pi.Text, Color.SkyBlue);
+					SpriteFont titleFont = Utility.GetArialBoldFont(6);
+					mTitle.LoadSingleTitle(titleFont, ScreenDimensions.mClientWidth, 50, pi.Text, Color.SkyBlue);
 				}
 			}
 			mCurHelpPage.Logit("", "FillOutPage: finish", LogLevel.Debug);

@@ -23,7 +23,6 @@ namespace Fed2
         public IntroScreen()
         {
             SpriteFont font = Utility.GetArialBoldFont(6);
-            Vector2 font_size = font.MeasureString(TITLE);
             Title title = new Title(
                     font,
                     ScreenDimensions.mClientWidth,100,

@@ -237,8 +237,8 @@ namespace Fed2
     public static void PlaceShips(PlanetItem aPi)
     {
       Int32 i;                //counter
-      Int32 Y = 0;            //count of federation ships at current planet
-      Int32 K = 0;            //count of klingon ships at current planet
+      Int32 fedSlot = 0;      //count of federation ships at current planet
+      Int32 klgSlot = 0;      //count of klingon ships at current planet
       UnitItem ui;
       Int32 pid = -1;
 
@@ -254,21 +254,21 @@ namespace Fed2
       for (i = 0; i < Utility.mUnits.GetCount(); i++)
       {
         ui = Utility.mUnits[i];
-        // Only spotted ships at this planet get a slot. Y and K give each alliance its own
-        // 0,1,2... slot sequence; for example, two Federation ships and one Klingon ship take Fed
-        // slots 0 and 1 and Klingon slot 0.
+        // Only spotted ships at this planet get a slot. fedSlot and klgSlot give each alliance its
+        // own 0,1,2... slot sequence; for example, two Federation ships and one Klingon ship take
+        // Fed slots 0 and 1 and Klingon slot 0.
         if (ui.ToIdValue == pid && ui.TfSpotValue == true)
         {
           ui.NameValue = "sh" + ui.HumanNameValue;
           if (ui.GetOwningAllianceNum() == Alliance.FED_ID)
           {
-            ui.ScreenAreaValue = ui.FedShipAreaByIndex(Y);
-            Y++;
+            ui.ScreenAreaValue = ui.FedShipAreaByIndex(fedSlot);
+            fedSlot++;
           }//end if federation ship
           else
           {
-            ui.ScreenAreaValue = ui.KlgShipAreaByIndex(K);
-            K++;
+            ui.ScreenAreaValue = ui.KlgShipAreaByIndex(klgSlot);
+            klgSlot++;
           }//end else klingon ship
         }//end if in planet, spotted ship, visible
 
@@ -329,9 +329,7 @@ namespace Fed2
     //auto updates status line
     public void TurnPhaseStatus()
     {
-      // curP is not used; the status text is the same for every player.
-      Player curP = Utility.mAllList.GetCurPlayer();
-
+      // The status text is the same for every player.
       //update status line that shows whose turn it is
       SetDisplayStatus("Enter orders and click End Turn", "clear"); 
 
@@ -473,9 +471,9 @@ namespace Fed2
 
     private void GetShipCounts(PlanetItem pl, out Int32 friendlyCount, out Int32 enemyCount, out Int32 fedCount, out Int32 klgCount)
     {
-      Int32 ocount = Utility.mUnits.CountShips(Player.SideColor.YELLOW, pl.IdValue, false, UnitItem.Mobility.BOTH);
+      Int32 halCount = Utility.mUnits.CountShips(Player.SideColor.YELLOW, pl.IdValue, false, UnitItem.Mobility.BOTH);
       // Yellow ships are added into fedCount, which counts them on both branches below.
-      fedCount = Utility.mUnits.CountShips(Player.SideColor.WHITE, pl.IdValue, false, UnitItem.Mobility.BOTH) + ocount;
+      fedCount = Utility.mUnits.CountShips(Player.SideColor.WHITE, pl.IdValue, false, UnitItem.Mobility.BOTH) + halCount;
       klgCount = Utility.mUnits.CountShips(Player.SideColor.RED, pl.IdValue, false, UnitItem.Mobility.BOTH);
 
       if (mCurPlayer.Side == Player.SideColor.WHITE)
@@ -908,7 +906,7 @@ namespace Fed2
     public void DoStartTurn()
     {
       //get round
-      Int32 curRound = Utility.mWorkingValues.CurrentTurn;
+      Int32 curTurn = Utility.mWorkingValues.CurrentTurn;
 
       //get alliance/player for this round
       Alliance curA = Utility.mAllList.GetCurAlliance();
@@ -920,7 +918,7 @@ namespace Fed2
       Utility.mUnits.ResetSpot();
       // Ships are reset and each new turn starts viewing planet 0.
       Utility.mPlanets.CurIdxValue = 0;        //always look at first planet first
-      logger.Info(CLASS_NAME + ".DoStartTurn:1: curRound=" + curRound);
+      logger.Info(CLASS_NAME + ".DoStartTurn:1: curTurn=" + curTurn);
 
       //debug
       Utility.mAllList.Logit(NLog.LogLevel.Debug, "", String.Format("DoStartTurn: allList after count:"), IdLibrary.LogDocDepth.FULL);
@@ -944,7 +942,7 @@ namespace Fed2
       else
       {
         //throw the stuff that has matured
-        DoEvents(curRound);
+        DoEvents(curTurn);
 
         //new military/repairs/recruitment
         DoProduction(mCurPlayer);
@@ -1053,7 +1051,7 @@ namespace Fed2
 
     //moves events in mReinforcements into mUnits and mPlanets
     //things are handled differently based upon the specialist
-    private void DoEvents(Int32 curRound)
+    private void DoEvents(Int32 curTurn)
     {
       Player.SideColor humanSide = Utility.mAllList.GetHumanSide();
       Player humanPl = Utility.mAllList.GetPlayerFromSide(humanSide);
@@ -1063,10 +1061,10 @@ namespace Fed2
       humanPl.MessageL.Add("Events:");
       foreach (ReinItem ri in Utility.mReinforcements)
       {
-        if (ri.TurnValue == curRound)
+        if (ri.TurnValue == curTurn)
         {
 
-          ri.Logit(NLog.LogLevel.Info, "", "DoEvents: curRound=" + curRound + ": ", IdLibrary.LogDocDepth.FULL);
+          ri.Logit(NLog.LogLevel.Info, "", "DoEvents: curTurn=" + curTurn + ": ", IdLibrary.LogDocDepth.FULL);
 
           List<Tuple<UnitItem.ShipSize, Int32>> fedAdd = new List<Tuple<UnitItem.ShipSize, Int32>>();          //count of each ship ref 833l
           List<Tuple<UnitItem.ShipSize, Int32>> klgAdd = new List<Tuple<UnitItem.ShipSize, Int32>>();          //ref 833l
@@ -1238,11 +1236,11 @@ namespace Fed2
     //all preparations done - have ai move ships, etc
     public void EndTurn()
     {
-      Int32 curRound = Utility.mWorkingValues.CurrentTurn;
+      Int32 curTurn = Utility.mWorkingValues.CurrentTurn;
 
 
       logger.Info("");
-      logger.Info(CLASS_NAME + ".EndTurn:1: curRound=" + curRound + ", curPlayer=" + mCurPlayer.Name);
+      logger.Info(CLASS_NAME + ".EndTurn:1: curTurn=" + curTurn + ", curPlayer=" + mCurPlayer.Name);
 
       //unselect things
       Utility.mUnits.ResetSelection();

@@ -21,9 +21,9 @@ namespace Fed2 {
 
         private WorkingValues.TurnPhase mReturnPhase;
 
-        private Rectangle mDescArea;
-        private SelectBox mScenDescBox;
-        private MyButton mStartButton;
+        private Rectangle mMessageArea;
+        private SelectBox mMessageBox;
+        private MyButton mOkButton;
         private MyImageButton mUpArrow;
         private MyImageButton mDownArrow;
 
@@ -46,39 +46,37 @@ namespace Fed2 {
             int DescAreaWidth = ScreenDimensions.mClientWidth - 50;
             int DescAreaX = (ScreenDimensions.mClientWidth - DescAreaWidth) / 2;
             // The box starts at y = 200 and leaves 100 pixels below it for the OK button.
-            mDescArea = new Rectangle(DescAreaX, 200, ScreenDimensions.mClientWidth - DescAreaX - 50, ScreenDimensions.mClientHeight - 300);
+            mMessageArea = new Rectangle(DescAreaX, 200, ScreenDimensions.mClientWidth - DescAreaX - 50, ScreenDimensions.mClientHeight - 300);
 
-            mScenDescBox = new SelectBox("mesg", mUpArrow, mDownArrow, 5, null, Utility.mFontList.GetFont("Consolas22Bold"), Color.Yellow, Color.Gray, mDescArea);
+            mMessageBox = new SelectBox("mesg", mUpArrow, mDownArrow, 5, null, Utility.mFontList.GetFont("Consolas22Bold"), Color.Yellow, Color.Gray, mMessageArea);
             // Gives the box an item at construction; EnterScreen clears it before adding the real
             // messages.
-            mScenDescBox.AddNewItem("Placeholder", false, true);
-            mSurfaces.Add(mScenDescBox);
+            mMessageBox.AddNewItem("Placeholder", false, true);
+            mSurfaces.Add(mMessageBox);
 
-            mStartButton = new MyButton("okbutton", new Vector2(20f, 20f), Utility.ltgrayTx, Utility.redTx, Utility.ltgrayTx, Utility.GetArialBoldFont(2), Color.Black, Color.Green, "OK");
-            mSurfaces.Add(mStartButton);
+            mOkButton = new MyButton("okbutton", new Vector2(20f, 20f), Utility.ltgrayTx, Utility.redTx, Utility.ltgrayTx, Utility.GetArialBoldFont(2), Color.Black, Color.Green, "OK");
+            mSurfaces.Add(mOkButton);
 
-            mStartButton.MoveTo(ScreenDimensions.mClientWidth - mStartButton.ScreenAreaValue.Width - 20, ScreenDimensions.mClientHeight - mStartButton.ScreenAreaValue.Height - 20);
+            mOkButton.MoveTo(ScreenDimensions.mClientWidth - mOkButton.ScreenAreaValue.Width - 20, ScreenDimensions.mClientHeight - mOkButton.ScreenAreaValue.Height - 20);
 
         } // CTOR
 
 
         public void EnterScreen(List<String> aMessageList, WorkingValues.TurnPhase aReturnPhase) {
-            Utility.mFontList.GetFont("Consolas22Bold");
-
             mReturnPhase = aReturnPhase;
 
             mTitle = new Title(mTitleFont, ScreenDimensions.mClientWidth, 50, "Turn " + Utility.mWorkingValues.CurrentTurn + " Status", Color.SkyBlue);
 
             // Clearing first keeps messages from an earlier visit from piling up.
-            mScenDescBox.TheList.Clear();
+            mMessageBox.TheList.Clear();
 
             // aMessageList must not be null; an empty list leaves the box empty.
             for (int i = 0; i < aMessageList.Count; i++) {
-                mScenDescBox.AddNewItem(aMessageList[i], false, true);
+                mMessageBox.AddNewItem(aMessageList[i], false, true);
             }
 
             // Runs after every item is added so the box lays out its contents for the full list.
-            mScenDescBox.PlacePieces();
+            mMessageBox.PlacePieces();
 
             List<String> cmdList = new List<String>();
             cmdList.Add("newscen");
@@ -113,7 +111,7 @@ namespace Fed2 {
 
                 case "mesg":
                     // Clicks inside the box go to the box, which receives only the x position.
-                    mScenDescBox.MouseClick(aCurrentX);
+                    mMessageBox.MouseClick(aCurrentX);
                     break;
 
                 default:

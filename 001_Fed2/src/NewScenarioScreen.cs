@@ -82,9 +82,9 @@ namespace Fed2
                 this.mDescLoc = new Vector2(this.mDescArea.X + 50, this.mTitleArea.Y - tTitleSize.Y - 10f);
 
                 // status bar
-                SpriteFont tNumFont = Utility.GetConsolasBoldFont(1);
+                SpriteFont tStatusFont = Utility.GetConsolasBoldFont(1);
                 this.mStatusBar = new StatusBar(Utility.blackTx, Utility.whiteTx,
-                    tNumFont, Color.Black, "",
+                    tStatusFont, Color.Black, "",
                     ScreenDimensions.mClientHeight, ScreenDimensions.mClientWidth);
                 base.mSurfaces.Add(this.mStatusBar);
 
@@ -303,9 +303,6 @@ namespace Fed2
 
             // Every new game begins at the START phase of a turn.
             Utility.mWorkingValues.TurnPhaseValue = WorkingValues.TurnPhase.START;
-
-            // get scenario params
-            ScenarioItem tSc = Utility.mScenarioList.GetCurScenario();
         }
         //...StartNewGame
 
@@ -316,7 +313,6 @@ namespace Fed2
             base.DrawUnder(gameTime, aSpriteBatch, aClientArea);
 
             SpriteFont tTitleFont = Utility.GetArialBoldFont(3);
-            SpriteFont tScenDescFont = Utility.GetArialBoldFont(4);
             // Headings are drawn after the background and before the surfaces, so the boxes and
             // buttons paint over them where they overlap.
             aSpriteBatch.DrawString(tTitleFont, TITLE, this.mTitleLoc, Color.YellowGreen);

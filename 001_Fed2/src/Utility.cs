@@ -252,8 +252,6 @@ namespace Fed2
 
             mReinforcements = new ReinList(aScenario.ReinforcementsValue);
 
-            ParmItem x = aScenario.ScenParmValue;
-
             logger.Info("\r\n");
 
             mUnits.Logit(LogLevel.Info, "    ", "Util.LoadScenario, after mUnitList completed:", LogDocDepth.MODERATE);
@@ -286,16 +284,16 @@ namespace Fed2
 
         public static SpriteFont GetConsolasBoldFont(int aSize)
         {
-            ScreenDimensions.ScreenSize x = ScreenDimensions.GetScreenSize();
+            ScreenDimensions.ScreenSize screenSize = ScreenDimensions.GetScreenSize();
 
             // The requested size is a step in the font table below, not a point size; small
             // screens drop two steps, laptops one, large screens gain one. Example: size 3 on SML
             // becomes 1, giving the 12-point font.
-            if (x == ScreenDimensions.ScreenSize.SML)
+            if (screenSize == ScreenDimensions.ScreenSize.SML)
                 aSize -= 2;
-            else if (x == ScreenDimensions.ScreenSize.LAP)
+            else if (screenSize == ScreenDimensions.ScreenSize.LAP)
                 aSize--;
-            else if (x == ScreenDimensions.ScreenSize.LRG)
+            else if (screenSize == ScreenDimensions.ScreenSize.LRG)
                 aSize++;
  
             // The shift can push the step outside 0..7, so it is clamped to the table's ends.
@@ -317,14 +315,14 @@ namespace Fed2
 
         public static SpriteFont GetArialBoldFont(int aSize)
         {
-            ScreenDimensions.ScreenSize x = ScreenDimensions.GetScreenSize();
+            ScreenDimensions.ScreenSize screenSize = ScreenDimensions.GetScreenSize();
             // Same step shift and clamp as GetConsolasBoldFont, so both families scale alike with
             // screen size.
-            if (x == ScreenDimensions.ScreenSize.SML)
+            if (screenSize == ScreenDimensions.ScreenSize.SML)
                 aSize -= 2;
-            else if (x == ScreenDimensions.ScreenSize.LAP)
+            else if (screenSize == ScreenDimensions.ScreenSize.LAP)
                 aSize--;
-            else if (x == ScreenDimensions.ScreenSize.LRG)
+            else if (screenSize == ScreenDimensions.ScreenSize.LRG)
                 aSize++;
 
             if (aSize < 0) { aSize = 0; };

@@ -44,7 +44,7 @@ namespace Fed2 {
 
         private List<String> mMessageList;
 
-        private MyButton mStartButton;
+        private MyButton mOkButton;
 
         public VictoryScreen()
             : base() {
@@ -66,23 +66,23 @@ namespace Fed2 {
             // Overwritten in EnterScreen with a value relative to the client height.
             mMesgStartY = 300;
 
-            mStartButton = new MyButton("okbutton", new Vector2(20f, 20f), Utility.ltgrayTx, Utility.redTx, Utility.ltgrayTx, Utility.GetArialBoldFont(SUMMARY_FONT - 4), Color.Black, Color.Green, "OK");
-            mSurfaces.Add(mStartButton);
+            mOkButton = new MyButton("okbutton", new Vector2(20f, 20f), Utility.ltgrayTx, Utility.redTx, Utility.ltgrayTx, Utility.GetArialBoldFont(SUMMARY_FONT - 4), Color.Black, Color.Green, "OK");
+            mSurfaces.Add(mOkButton);
 
             // Pins the OK button 20 pixels in from the bottom-right corner, using its measured
             // size.
-            mStartButton.MoveTo(ScreenDimensions.mClientWidth - mStartButton.ScreenAreaValue.Width - 20, ScreenDimensions.mClientHeight - mStartButton.ScreenAreaValue.Height - 20);
+            mOkButton.MoveTo(ScreenDimensions.mClientWidth - mOkButton.ScreenAreaValue.Width - 20, ScreenDimensions.mClientHeight - mOkButton.ScreenAreaValue.Height - 20);
 
         } // CTOR
 
         public override void EnterScreen() {
             String tVictoryTxt;
 
-            ScenarioItem tScenParm = Utility.mScenarioList.GetItem(Utility.mScenarioList.CurIdxValue);
+            ScenarioItem tScen = Utility.mScenarioList.GetItem(Utility.mScenarioList.CurIdxValue);
             // One is subtracted from CurrentTurn before it is shown as the turn reached.
             int tCurTurn = Utility.mWorkingValues.CurrentTurn - 1;
 
-            Vector2 tCtrVec;
+            Vector2 tTitleSize;
             List<String> tCmdList;
 
             // STALEMATE and INVALID both take the default branch, so an invalid result is shown as
@@ -96,7 +96,7 @@ namespace Fed2 {
 
                     // The screen keeps the scenario's own list and does not copy it, so its
                     // contents are what gets drawn.
-                    mMessageList = tScenParm.ScenParmValue.DefeatResultList;
+                    mMessageList = tScen.ScenParmValue.DefeatResultList;
                     mMesgColor = Color.Yellow;
                     break;
 
@@ -107,7 +107,7 @@ namespace Fed2 {
                     mTitleColor = Color.SkyBlue;
 
                     mMesgColor = Color.White;
-                    mMessageList = tScenParm.ScenParmValue.VictoryResultList;
+                    mMessageList = tScen.ScenParmValue.VictoryResultList;
                     break;
 
                 case VictoryType.BRILLFEDWIN:
@@ -116,7 +116,7 @@ namespace Fed2 {
                     mTitleColor = Color.SkyBlue;
                     tVictoryTxt = "Brilliant Federation Victory!";
 
-                    mMessageList = tScenParm.ScenParmValue.BrilliantVictoryResultList;
+                    mMessageList = tScen.ScenParmValue.BrilliantVictoryResultList;
                     mMesgColor = Color.White;
                     break;
 
@@ -124,7 +124,7 @@ namespace Fed2 {
                     Utility.mSadSound.Play();
                     LoadUnder(mTitle, Utility.mTextureList.GetTexture2D("fvictory"));
 
-                    mMessageList = tScenParm.ScenParmValue.StalemateResultList;
+                    mMessageList = tScen.ScenParmValue.StalemateResultList;
                     tVictoryTxt = "Stalemate";
                     mTitleColor = Color.White;
                     mMesgColor = Color.White;
@@ -137,10 +137,10 @@ namespace Fed2 {
 
             // The measured title height places the turn line just below the title: with a
             // 40-pixel-tall title it starts at y = 90.
-            tCtrVec = mTitleFont.MeasureString(tVictoryTxt);
+            tTitleSize = mTitleFont.MeasureString(tVictoryTxt);
 
             this.mTurns = new Title(Utility.GetArialBoldFont(SUMMARY_FONT - 2), ScreenDimensions.mClientWidth,
-                (int)(50 + tCtrVec.Y), "(" + tScenParm.ScenParmValue.DiffValue + " - Turn " + tCurTurn + ")", mTitleColor);
+                (int)(50 + tTitleSize.Y), "(" + tScen.ScenParmValue.DiffValue + " - Turn " + tCurTurn + ")", mTitleColor);
 
             // Result text starts a little past the middle of the client area: a height of 600
             // gives y = 330.
@@ -229,9 +229,9 @@ namespace Fed2 {
         /// <summary>
         /// Returns the height of the drawn line so the caller can move down by that amount.
         /// </summary>
-        private int DrawCenteredLine(SpriteBatch aSpriteBatch, int y, int aClientWidth, Color mMesgColor, SpriteFont mMesgFont, String msg) {
+        private int DrawCenteredLine(SpriteBatch aSpriteBatch, int y, int aClientWidth, Color aColor, SpriteFont aFont, String msg) {
             String workMsg;
-            Vector2 ovCenter;
+            Vector2 msgSize;
             Vector2 ovPosition;
 
             // if blank line, use something to measure
@@ -242,14 +242,14 @@ namespace Fed2 {
                 workMsg = "e";
             }
 
-            ovCenter = mMesgFont.MeasureString(workMsg);
-            ovPosition = new Vector2(((float)aClientWidth - ovCenter.X) / 2.0f, y);
+            msgSize = aFont.MeasureString(workMsg);
+            ovPosition = new Vector2(((float)aClientWidth - msgSize.X) / 2.0f, y);
 
             // The original msg is drawn, so a blank line leaves a gap without printing the
             // measuring character.
-            aSpriteBatch.DrawString(mMesgFont, msg, ovPosition, mMesgColor);
+            aSpriteBatch.DrawString(aFont, msg, ovPosition, aColor);
 
-            return (int)ovCenter.Y;
+            return (int)msgSize.Y;
         } // DrawCenteredLine
 
 
