@@ -30,7 +30,7 @@ namespace Fed2
 
     # region Member Variables (m_nn)
       private string mName;         // "Fed" or "Klg"
-      private string mDisplayName;  // Same as AllName but possibly in a nicer format
+      private string mDisplayName;  // Same as Name but possibly in a nicer format
 
       private int mAllNum;	// Which number this alliance is: Fed=FED_ID, Klg=KLG_ID
       private int mKills;	//  how many of the SHIPS here got destroyed
@@ -260,8 +260,7 @@ namespace Fed2
         // Creates the file or overwrites it. A failure to open the file or to build the XML is
         // logged and returns false.
         using StreamWriter sw = new StreamWriter(fileName);
-        string list = ToXML();
-        sw.Write(list);
+        sw.Write(ToXML());
         sw.Close();
       }catch(Exception ex) {
         logger.Error(CLASS_NAME + ".WriteFile: Got exception '" + ex + "'");

@@ -204,9 +204,7 @@ namespace Fed2
                 w.Formatting = Formatting.Indented;
                 w.Indentation = 2;
                 s.Serialize(w, this);
-                sw = (MemoryStream)w.BaseStream;
-                string retString = UTF8ByteArrayToString(sw.ToArray());
-                return retString;
+                return UTF8ByteArrayToString(sw.ToArray());
             }
             catch (Exception e)
             {
@@ -216,9 +214,7 @@ namespace Fed2
         }
         static string UTF8ByteArrayToString(Byte[] characters) 
         { 
-             UTF8Encoding encoding = new UTF8Encoding(); 
-             String constructedString = encoding.GetString(characters); 
-             return (constructedString); 
+             return new UTF8Encoding().GetString(characters);
         }
         /** Create an object from the given XML string.
          * \param xml   The XML string that represents a AllianceList.
@@ -252,10 +248,9 @@ namespace Fed2
         {
             try
             {
-                using StreamWriter mStreamWriter = new StreamWriter(fileName);
-                string XML = ToXML();
-                mStreamWriter.Write(XML);
-                mStreamWriter.Close();
+                using StreamWriter sw = new StreamWriter(fileName);
+                sw.Write(ToXML());
+                sw.Close();
             }
             catch (Exception e)
             {
@@ -272,9 +267,9 @@ namespace Fed2
         {
             try
             {
-                using StreamReader mStreamReader = new StreamReader(fileName);
-                string results = mStreamReader.ReadToEnd();
-                mStreamReader.Close();
+                using StreamReader sr = new StreamReader(fileName);
+                string results = sr.ReadToEnd();
+                sr.Close();
                 // An empty file gives a null from FromXML, so Set throws and the method returns
                 // false with the list unchanged.
                 Set( FromXML( results ) );
@@ -482,7 +477,7 @@ namespace Fed2
             rslt = al2copy.WriteFile( "test.xml" );
             if( rslt == false )
             {
-                logger.Error( CLASS_NAME + ".Tester: gl2 WriteFile failed, returning false" );
+                logger.Error( CLASS_NAME + ".Tester: al2copy WriteFile failed, returning false" );
                 return( false );
             }
             rslt = al2.ReadFile( "test.xml" );

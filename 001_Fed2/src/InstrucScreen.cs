@@ -246,7 +246,7 @@ namespace Fed2
 				default:
 					if (aPi.Over < 0)
 					{
-						logger.Warn(CLASS_NAME + ".SetOverCoord: invalid down coord " + aPi.Over + ", skipping...");
+						logger.Warn(CLASS_NAME + ".SetOverCoord: invalid over coord " + aPi.Over + ", skipping...");
 					}
 					else
 					{

@@ -403,8 +403,7 @@ namespace Fed2
             catch (Exception)
             {
                 logger.Error(CLASS_NAME + ".IntToSideColor: value " + aValue + " got exception, returning INVALID");
-                col = SideColor.INVALID;
-                return col;
+                return SideColor.INVALID;
             }
         }
 
@@ -444,7 +443,7 @@ namespace Fed2
             // planet as it is.
             for (int loopGuard = 0; loopGuard < 10; loopGuard++)
             {
-                bool noneBelow = true;
+                bool noneOverFull = true;
                 // Task forces are numbered 1..MAX_TF; a number with no yellow ships is skipped.
                 for (int ii = 1; ii <= MAX_TF; ii++)
                 {
@@ -471,11 +470,11 @@ namespace Fed2
                 {
                     if (item.OverFull(Alliance.FED_ID))
                     {
-                        noneBelow = false;
+                        noneOverFull = false;
                         break;
                     }
                 }
-                if (noneBelow)
+                if (noneOverFull)
                     return;
             }
         }
@@ -492,7 +491,7 @@ namespace Fed2
             // OverFull(FED_ID).
             for (int loopGuard = 0; loopGuard < 10; loopGuard++)
             {
-                bool noneBelow = true;
+                bool noneOverFull = true;
                 for( int ii=1; ii <= MAX_TF; ii++)
                 {
                     // collect TFs together, one at a time
@@ -518,11 +517,11 @@ namespace Fed2
                 {
                     if (item.OverFull(Alliance.KLG_ID))
                     {
-                        noneBelow = false;
+                        noneOverFull = false;
                         break;
                     }
                 }
-                if (noneBelow)
+                if (noneOverFull)
                     return;
             }
         }

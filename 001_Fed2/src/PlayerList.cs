@@ -101,8 +101,8 @@ namespace Fed2
     public int FindSide(Player.SideColor aSide)
     {
       for(int cnt = 0; cnt < mTheList.Count; cnt++) {
-        Player aPl = mTheList[cnt];
-        if(aPl.Side == aSide) return cnt;
+        Player pl = mTheList[cnt];
+        if(pl.Side == aSide) return cnt;
       }
       return -1;
     }
@@ -110,9 +110,9 @@ namespace Fed2
     public int FindHumanSide()
     {
       for(int cnt = 0; cnt < mTheList.Count; cnt++) {
-        Player aPl = mTheList[cnt];
+        Player pl = mTheList[cnt];
         // An Owner of "h" marks a human-controlled player.
-        if(aPl.Owner == "h") return cnt;
+        if(pl.Owner == "h") return cnt;
       }
       return -1;
     }
@@ -217,22 +217,17 @@ namespace Fed2
         writer.Indentation = 2;
         ser.Serialize(writer, this);
 
-        // BaseStream is the MemoryStream passed to the writer above.
-        ms = (MemoryStream) writer.BaseStream;
-        string xml = UTF8ByteArrayToString(ms.ToArray());
-        return xml;
+        return UTF8ByteArrayToString(ms.ToArray());
 
       }catch(Exception ex) {
         logger.Error("PlayerList.ToXML: Exception '" + ex + "'");
-        throw new Exception("GunList_ToXML", ex);
+        throw new Exception("PlayerList_ToXML", ex);
       }
     }
 
     private static string UTF8ByteArrayToString(byte[] characters)
     {
-      UTF8Encoding encoding = new UTF8Encoding();
-      String constructedString = encoding.GetString(characters);
-      return (constructedString);
+      return new UTF8Encoding().GetString(characters);
     }
 
     /// <summary>
@@ -255,7 +250,7 @@ namespace Fed2
         obj = (PlayerList) deserializer.Deserialize(XmlReader.Create(new StringReader(xml), settings));
       }catch(Exception ex) {
         logger.Error("PlayerList.FromXML: Got exception '" + ex + "'");
-        throw new Exception("GunList_FromXML", ex);
+        throw new Exception("PlayerList_FromXML", ex);
       }
 
       return obj;
@@ -265,8 +260,8 @@ namespace Fed2
     public Player GetSide(Player.SideColor aSide)
     {
       for(int cnt = 0; cnt < mTheList.Count; cnt++) {
-        Player aPl = mTheList[cnt];
-        if(aPl.Side == aSide) return aPl;
+        Player pl = mTheList[cnt];
+        if(pl.Side == aSide) return pl;
       }
 
       return null;
@@ -278,9 +273,9 @@ namespace Fed2
     {
       // First check if we already have this side
       for(int cnt = 0; cnt < mTheList.Count; cnt++) {
-        Player aPl = mTheList[cnt];
-        if(aPl.Side == aSide) {
-          logger.Info(CLASS_NAME + ".AddPlayer: aUnitID " + aSide + " is already taken!");
+        Player pl = mTheList[cnt];
+        if(pl.Side == aSide) {
+          logger.Info(CLASS_NAME + ".AddPlayer: side " + aSide + " is already taken!");
           return null;
         }
       }

@@ -320,7 +320,7 @@ namespace Fed2 {
       }
 
       try {
-        logger.Info("Tester: ToStringP(fi2)=[" + ReinItem.ToStringP(ri2) + "]");
+        logger.Info("Tester: ToStringP(ri2)=[" + ReinItem.ToStringP(ri2) + "]");
         logger.Info("");
 
         ri2.Logit(NLog.LogLevel.Info, "", "Tester: Logit without indent:",
@@ -513,8 +513,7 @@ namespace Fed2 {
 
     public void
     AddItem(PlanetItem item) {
-      var TempItem = new PlanetItem(item);
-      mTheList.Add(TempItem);
+      mTheList.Add(new PlanetItem(item));
     }
 
     public int

@@ -136,9 +136,8 @@ public class ReinList
     // fltsys:ReinList:AddItem:
     public void AddItem(ReinItem item)
     {
-        ReinItem newItem = new ReinItem(item);
         // Only a copy goes in, and mCurIdx is left as it is.
-        mTheList.Add(newItem);
+        mTheList.Add(new ReinItem(item));
     }
 
     //---------------------------------------

@@ -345,7 +345,7 @@ namespace Fed2
             }
             try
             {
-                logger.Info("Tester: ToStringP(fi2)=[" + ToStringP(ri2) + "]");
+                logger.Info("Tester: ToStringP(ri2)=[" + ToStringP(ri2) + "]");
                 logger.Info("");
                 ri2.Logit(LogLevel.Info, "", "Tester: Logit without indent:", LogDocDepth.MAX);
                 ri1a.Logit(LogLevel.Info, "   ", "Tester: Logit with indent:", LogDocDepth.MINIMUM);
@@ -586,8 +586,8 @@ namespace Fed2
             if (enemyList.GetCount() < 1)
                 return null;
             enemyList.SortDown();
-            RoundItem aItem = enemyList[0];
-            RoundItem returnItem = aRoundL.GetId(aItem.mId);
+            RoundItem firstItem = enemyList[0];
+            RoundItem returnItem = aRoundL.GetId(firstItem.mId);
             if (returnItem == null)
                 logger.Error("sel_target: no target");
             else
@@ -633,7 +633,7 @@ namespace Fed2
 
         public void RoundExplode(RoundList aRoundL, int aImpulse)
         {
-            logger.Trace("RoundExplode:1: mIid=" + mId + ", explode=" + mExplode + ", impulse=" + mFireImpulse);
+            logger.Trace("RoundExplode:1: mId=" + mId + ", explode=" + mExplode + ", impulse=" + mFireImpulse);
             // The boom plays once, on the impulse the explosion starts.
             if (aImpulse == mExplode)       // if start of explosion
                 aRoundL.RoundSound(RoundItem.SoundType.BOOM);
@@ -645,8 +645,7 @@ namespace Fed2
             // shot that kills it.
             if (mShip == null || mExplode > 0)
                 return 0;
-            int power = mShip.GetPower();
-            return power;
+            return mShip.GetPower();
         }   // GetPower
 
         public Alliance GetAllianceOwner()

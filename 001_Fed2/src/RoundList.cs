@@ -205,8 +205,7 @@ namespace Fed2
         public void AddItem(RoundItem item)
         {
             // A copy is stored, so changing the passed item afterwards does not affect the list.
-            RoundItem toAdd = new RoundItem(item);
-            mTheList.Add(toAdd);
+            mTheList.Add(new RoundItem(item));
         }
 		/// <summary>
 		/// Returns the count of items in the list.
@@ -949,20 +948,20 @@ namespace Fed2
                     // offered as targets.
                     if (toAll.AllNum != alliance.AllNum && item.ExplodeValue <= 0 && item.ShipValue.CurHpValue >= 1)
                     { // it is enemy and not exploded (or dead due to e.g., an asteroid hit)
-                        RoundItem newRl = new RoundItem();
+                        RoundItem newItem = new RoundItem();
                         // Each enemy gets a fresh random order for this target list only. The new
                         // item carries only this order and the Id, not the ship, so callers look
                         // the ship up by Id.
-                        newRl.SortOrderValue = Utility.random.Next(100);
+                        newItem.SortOrderValue = Utility.random.Next(100);
                         if (ship.SzValue == UnitItem.ShipSize.BASE || ship.SzValue == UnitItem.ShipSize.STATION)
                         { // always fire these last, we don't want them to hurt our side more than they have to
                             // Bases and stations get 0..99 shifted to -15..84. Under a
                             // highest-first sort such as SortDown they tend to come later. This
                             // list is returned unsorted.
-                            newRl.SortOrderValue -= 15;
+                            newItem.SortOrderValue -= 15;
                         }
-                        newRl.IdValue = item.IdValue;
-                        rl.AddItem(newRl);
+                        newItem.IdValue = item.IdValue;
+                        rl.AddItem(newItem);
                     }
                 }
             }
@@ -1082,7 +1081,7 @@ namespace Fed2
                         stillFight = true; // We can't really retreat, so just fight.
                     }
                     else if (aAllNum == Alliance.KLG_ID)
-                    { // this is the KLP ship, we need to buzz off
+                    { // this is the KLG ship, we need to buzz off
                         aAnimList.CreateKlgRetreat(ship);
                     }
                     else if (aAllNum == Alliance.FED_ID)

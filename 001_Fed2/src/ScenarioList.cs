@@ -138,8 +138,7 @@ public class ScenarioList
     public void AddItem(ScenarioItem item)
     {
         // Only a copy goes in, and mCurIdx is left as it is.
-        ScenarioItem newItem = new ScenarioItem(item);
-        mTheList.Add(newItem);
+        mTheList.Add(new ScenarioItem(item));
     }
 
     //---------------------------------------

@@ -43,7 +43,7 @@ namespace Fed2
         // active viewport area
         public static SurfaceItem mCurrentArea;
         
-        // center of viewport
+        // the item within mCurrentArea under the mouse, as GetMouseArea gives it
         public static int mCurrentX;
         public static int mCurrentY;
 

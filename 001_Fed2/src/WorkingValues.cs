@@ -177,7 +177,7 @@ namespace Fed2
         /// <returns>Reference to the WorkingValues object</returns>
         public WorkingValues FromXML(string xml)
         {
-            WorkingValues nmr = null;
+            WorkingValues loaded = null;
 
             if (xml != null && xml.Length > 0)
             {
@@ -187,7 +187,7 @@ namespace Fed2
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(WorkingValues));
-                    nmr = (WorkingValues)serializer.Deserialize(new StringReader(xml));     //explicit cast required here
+                    loaded = (WorkingValues)serializer.Deserialize(new StringReader(xml));     //explicit cast required here
                 }
                 catch (Exception e)
                 {
@@ -196,7 +196,7 @@ namespace Fed2
                 }
             }
 
-            return nmr;
+            return loaded;
 
         }   // FromXML
 
