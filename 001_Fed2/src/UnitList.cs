@@ -1121,7 +1121,7 @@ namespace Fed2
                 return;
             }
             // First, find all the klingon ships and for those at home, everything spots
-            for (int tfNum = 1; tfNum < 20; tfNum++)
+            for (int tfNum = 1; tfNum < Player.MAX_TF; tfNum++)
             {
                 // TF numbers are per side, so this takes the first alliance 2 ship in list order
                 // that carries this number.
@@ -1244,7 +1244,7 @@ namespace Fed2
                 false, UnitItem.Mobility.BOTH);
             // Twelve is the cap on human ships at one planet. At the cap nothing changes, and the
             // selected ship stays selected.
-            if (shipCnt >= 12)
+            if (shipCnt >= PlanetItem.MAX_SHIPS_AT_PLANET)
             {
                 return false;
             }
