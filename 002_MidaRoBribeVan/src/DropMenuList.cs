@@ -295,7 +295,7 @@ namespace MidaRo.BribeVan
         /// Get the DropMenu Item with this description from the menu.
         /// </summary>
         /// <param name="aDropMenuDesc">Desc to search TheList for.</param>
-        /// <returns>The DropDownMenuItem found, or null.</returns>
+        /// <returns>The DropMenuItem found, or null.</returns>
         public DropMenuItem GetDropMenuDesc(string aDropMenuDesc)
         {
             if (aDropMenuDesc != null && mTheList != null)
